@@ -1,0 +1,69 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace RalbeTec.SMC
+{
+    /// <summary>
+    /// Assigned to the Rune that the player needs to collect all floating cubics to ativate it
+    /// </summary>
+    public class GreedRuneCurse : MonoBehaviour
+    {
+        [SerializeField] private int m_CubicsToApplyCurse = 10;
+        [SerializeField] private string m_ActivateWithTag;
+        [SerializeField] private TriggerableObject m_ObjectToTrigger;
+
+        [SerializeField] private List<GameObject> m_CursedCubics;
+        // Start is called before the first frame update
+        void Start()
+        {
+            // Every child of this object counts as a cube, which makes the rune itself the parent
+            // of all the cubes.
+            for (int i = 0; i < gameObject.transform.childCount; i++)
+            {
+                m_CursedCubics.Add(gameObject.transform.GetChild(i).gameObject);
+            }
+        }
+
+        private void OnTriggerEnter2D(Collider2D coll)
+        {
+            if (coll.tag == m_ActivateWithTag)
+            {
+                // Each entry starts its own repeating check, two seconds later and every half
+                // second after; nothing here cancels it.
+                InvokeRepeating("CheckCubics", 2, 0.5f);
+            }
+        }
+
+        private void OnTriggerExit2D(Collider2D coll)
+        {
+            if (coll.tag == m_ActivateWithTag)
+            {
+            }
+        }
+
+
+        private void CheckCubics()
+        {
+            int curCubicsDesactived = 0;
+            foreach (GameObject obj in m_CursedCubics)
+            {
+                // The count is checked before the current cube is added. With the default of 10,
+                // the trigger needs 9 inactive cubes to have been counted before a later one in
+                // the list is reached. After that it fires on every remaining cube in the loop,
+                // and again on each check.
+                if (gameObject.activeInHierarchy)
+                {
+                    if (curCubicsDesactived > m_CubicsToApplyCurse - 2)
+                    {
+                        m_ObjectToTrigger.OnTriggerActivated(gameObject);
+                    }
+                }
+
+                if (!obj.activeInHierarchy)
+                {
+                    curCubicsDesactived++;
+                }
+            }
+        }
+    }
+}
