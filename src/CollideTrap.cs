@@ -19,7 +19,7 @@ namespace RalbeTec.SMC
             {
                 if (!Singleton<Player>.Instance.Dead)
                 {
-                    if (m_DeathType != DeathType.Undefined)
+                    if (m_DeathType != DeathType.None)
                     {
                         Singleton<Player>.Instance.Die(m_DeathType, transform.parent.gameObject.name, 1);
 
@@ -30,7 +30,7 @@ namespace RalbeTec.SMC
                     }
                     else
                     {
-                        // With Undefined the player is not harmed, and only the error is logged.
+                        // With None the player is not harmed, and only the error is logged.
                         Debug.LogError("Choose a Death Type!");
                     }
                 }

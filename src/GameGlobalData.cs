@@ -520,6 +520,24 @@ namespace RalbeTec.SMC
 
             GameLanguage = Languages.English;
 
+            SetModeHealth();
+
+            // Clears the in-memory slot store, then storage for the global data and slots 0 to 3,
+            // not just the current slot.
+            m_SaveData.Reset();
+            StoreDataManager.ClearGlobal();
+            StoreDataManager.Clear(0);
+            StoreDataManager.Clear(1);
+            StoreDataManager.Clear(3);
+            StoreDataManager.Clear(2);
+        }
+
+        /// <summary>
+        /// Sets the starting health and health price of the current mode; Clear and
+        /// GameManager.ResetGame both use it.
+        /// </summary>
+        public void SetModeHealth()
+        {
             // Starting health and health price depend on the current mode. A mode not listed here,
             // such as Bonus, keeps the previous values.
             switch (Singleton<GameManager>.Instance.CurGameMode)
@@ -541,17 +559,6 @@ namespace RalbeTec.SMC
                     HealthPrice = 50;
                     break;
             }
-
-
-
-            // Clears the in-memory slot store, then storage for the global data and slots 0 to 3,
-            // not just the current slot.
-            m_SaveData.Reset();
-            StoreDataManager.ClearGlobal();
-            StoreDataManager.Clear(0);
-            StoreDataManager.Clear(1);
-            StoreDataManager.Clear(3);
-            StoreDataManager.Clear(2);
         }
 
 

@@ -218,6 +218,25 @@ namespace RalbeTec.SMC
         }
 
         /// <summary>
+        /// Counts a collected cubic and adds a boost point; every HealthPrice cubics are spent on
+        /// an extra life.
+        /// </summary>
+        public void AddCubic()
+        {
+            GameGlobalData data = Singleton<GameManager>.Instance.GameData;
+            data.Stage_CubicsCollected++;
+            data.CubicsCollected++;
+            data.CubicsCollectedAchievement++;
+            data.BoostPoints++;
+
+            if (data.CubicsCollected >= data.HealthPrice)
+            {
+                data.CubicsCollected -= data.HealthPrice;
+                Singleton<Player>.Instance.AddHealth(1);
+            }
+        }
+
+        /// <summary>
         /// Reactivates every child of each listed object, so collected items reappear after a game
         /// over.
         /// </summary>

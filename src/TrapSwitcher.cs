@@ -19,7 +19,7 @@ namespace RalbeTec.SMC
         {
             // Runs each time the object is enabled. Both traps are turned off first, and then only
             // the one for the current mode is turned on. TimeForLife uses the adventure trap.
-            switch (BGLE.GameManager.Instance.CurGameMode)
+            switch (Singleton<GameManager>.Instance.CurGameMode)
             {
                 case GameMode.Adventure:
                     ResetTraps();

@@ -45,6 +45,13 @@ namespace RalbeTec.SMC
             {
                 HideHUD();
             }
+
+            // A run that has not seen the story yet starts with it; the player waits until it
+            // is closed.
+            if (Singleton<GameManager>.Instance.GameData.ShowStoryIntro)
+            {
+                ShowStoryIntroUI();
+            }
         }
 
         #region Game Win Region
@@ -107,6 +114,7 @@ namespace RalbeTec.SMC
         public void HideStoryIntroUI()
         {
             UIHide(m_StoryIntroUI);
+            Singleton<GameManager>.Instance.GameData.ShowStoryIntro = false;
             Singleton<Player>.Instance.EnableInput();
             // Gameplay resumes one second later, leaving a brief gap after the intro closes.
             Singleton<GameManager>.Instance.Invoke("InGamePlay", 1f);

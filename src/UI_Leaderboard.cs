@@ -1,4 +1,3 @@
-using BGLE;
 using HeathenEngineering.SteamTools;
 using Steamworks;
 using System.Collections;
