@@ -53,6 +53,8 @@ namespace RalbeTec.SMC
 
         static SteamLeaderboard_t s_currentLeaderboard;
         static bool s_initialized = false;
+        // How many of the top global entries the leaderboard screen lists.
+        private const int s_leaderboardRows = 10;
 
         static CallResult<LeaderboardFindResult_t> m_findAdventureResult = new CallResult<LeaderboardFindResult_t>();
         static CallResult<LeaderboardFindResult_t> m_findHardCoreResult = new CallResult<LeaderboardFindResult_t>();
@@ -179,5 +181,79 @@ namespace RalbeTec.SMC
 
 
         }  
+
+        /// <summary>
+        /// Keeps the entry arrays filled for UI_Leaderboard. Once Steam is up, the three boards
+        /// are looked up once; after that, any board whose array is null gets its global top
+        /// entries downloaded into it, one download at a time per board.
+        /// </summary>
+        void Update()
+        {
+            // Nothing can be found or downloaded before Steam has started.
+            if (!SteamManager.Initialized)
+                return;
+
+            if (!s_initialized)
+            {
+                s_initialized = true;
+                m_findAdventureResult.Set(SteamUserStats.FindLeaderboard(fieldNameList[0]), OnAdventureFound);
+                m_findHardCoreResult.Set(SteamUserStats.FindLeaderboard(fieldNameList[1]), OnHardCoreFound);
+                m_findTimeForLifeResult.Set(SteamUserStats.FindLeaderboard(fieldNameList[2]), OnTimeForLifeFound);
+            }
+
+            // A null array means the leaderboard screen waits for fresh rows.
+            if (AdventureLeaderboardEntries == null && s_adventureLeaderboard.m_SteamLeaderboard != 0 && !m_downloadAdventureResult.IsActive())
+                m_downloadAdventureResult.Set(SteamUserStats.DownloadLeaderboardEntries(s_adventureLeaderboard, s_leaderboardDataRequest, 1, s_leaderboardRows), OnLeaderboardDownloaded);
+
+            if (HardCoreLeaderboardEntries == null && s_hardcoreLeaderboard.m_SteamLeaderboard != 0 && !m_downloadHardCoreResult.IsActive())
+                m_downloadHardCoreResult.Set(SteamUserStats.DownloadLeaderboardEntries(s_hardcoreLeaderboard, s_leaderboardDataRequest, 1, s_leaderboardRows), OnLeaderboardDownloaded);
+
+            if (TimeForLifeLeaderboardEntries == null && s_timeForLifeLeaderboard.m_SteamLeaderboard != 0 && !m_downloadTimeForLifeResult.IsActive())
+                m_downloadTimeForLifeResult.Set(SteamUserStats.DownloadLeaderboardEntries(s_timeForLifeLeaderboard, s_leaderboardDataRequest, 1, s_leaderboardRows), OnLeaderboardDownloaded);
+        }
+
+        void OnAdventureFound(LeaderboardFindResult_t result, bool bIOFailure)
+        {
+            if (!bIOFailure && result.m_bLeaderboardFound != 0)
+                s_adventureLeaderboard = result.m_hSteamLeaderboard;
+        }
+
+        void OnHardCoreFound(LeaderboardFindResult_t result, bool bIOFailure)
+        {
+            if (!bIOFailure && result.m_bLeaderboardFound != 0)
+                s_hardcoreLeaderboard = result.m_hSteamLeaderboard;
+        }
+
+        void OnTimeForLifeFound(LeaderboardFindResult_t result, bool bIOFailure)
+        {
+            if (!bIOFailure && result.m_bLeaderboardFound != 0)
+                s_timeForLifeLeaderboard = result.m_hSteamLeaderboard;
+        }
+
+        /// <summary>
+        /// Copies the downloaded entries into the array of the board they came from. An empty
+        /// board gets one empty entry (rank 0), which the screen shows as "NO RECORDS YET!".
+        /// After a failure the array stays null and Update asks again.
+        /// </summary>
+        void OnLeaderboardDownloaded(LeaderboardScoresDownloaded_t result, bool bIOFailure)
+        {
+            if (bIOFailure)
+                return;
+
+            m_nLeaderboardEntries = result.m_cEntryCount;
+            LeaderboardEntry_t[] entries = new LeaderboardEntry_t[m_nLeaderboardEntries > 0 ? m_nLeaderboardEntries : 1];
+            for (int i = 0; i < m_nLeaderboardEntries; i++)
+            {
+                SteamUserStats.GetDownloadedLeaderboardEntry(result.m_hSteamLeaderboardEntries, i, out entries[i], null, 0);
+            }
+
+            ulong board = result.m_hSteamLeaderboard.m_SteamLeaderboard;
+            if (board == s_adventureLeaderboard.m_SteamLeaderboard)
+                AdventureLeaderboardEntries = entries;
+            else if (board == s_hardcoreLeaderboard.m_SteamLeaderboard)
+                HardCoreLeaderboardEntries = entries;
+            else if (board == s_timeForLifeLeaderboard.m_SteamLeaderboard)
+                TimeForLifeLeaderboardEntries = entries;
+        }
     }
     }
