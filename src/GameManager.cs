@@ -39,6 +39,13 @@ namespace RalbeTec.SMC
             get { return GameData.Stage_LevelManager; }
         }
 
+        void Start()
+        {
+            // The handlers of a scene's objects go with the scene, including the rooms, which are
+            // entered without ResetLevel.
+            Singleton<SceneLoadManager>.Instance.BeforeSceneUnload += ResetLevel;
+        }
+
         void Update()
         {
             // The bomb only counts down while playing inside a level's maze.
