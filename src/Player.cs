@@ -607,7 +607,7 @@ namespace RalbeTec.SMC
 
                 case BulletType.Slow:
                     // Restarts the slowdown when hit again, so the 6-second timer starts over.
-                    StopCoroutine(SlowDown());
+                    StopCoroutine("SlowDown");
                     StartCoroutine("SlowDown");
                     break;
             }
