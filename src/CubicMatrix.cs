@@ -217,6 +217,8 @@ namespace RalbeTec.SMC
         public void GoBackToMaze()
         {
             Invoke("DisableButtons", 0.3f);
+            // Marks the way back so the level puts the player at the respawn point.
+            Singleton<GameManager>.Instance.LeavingCubicMatrixRoom = true;
             Singleton<SceneLoadManager>.Instance.GoBackToMaze();
         }
     }

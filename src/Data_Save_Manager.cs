@@ -127,6 +127,8 @@ public class StoreDataManager : MonoBehaviour {
                 saveData.quaternionKeyValuePairLists.TrySetValue (quaternions.key[i], value);
             }
         } else {
+            // No file holds nothing: the keys of another slot must not be read back.
+            saveData.Reset ();
             GameManager.Instance.ResetGame ();
         }
     }
@@ -161,6 +163,7 @@ public class StoreDataManager : MonoBehaviour {
                 saveGlobalData.quaternionKeyValuePairLists.TrySetValue (quaternions.key[i], value);
             }
         } else {
+            saveGlobalData.Reset ();
             GameManager.Instance.ResetGame ();
         }
     }
