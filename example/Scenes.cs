@@ -185,7 +185,7 @@ namespace RalbeTec.SMC.Example
                 "m_LeaderboardLineEntriePrefab", row, "m_EntriesListContent", contents);
         }
 
-        static void Level()
+        public static void Level()
         {
             NewPlayer(0, 0);
             NewUI(true);

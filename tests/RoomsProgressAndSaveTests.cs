@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using HeathenEngineering.SteamTools;
 using RalbeTec.SMC.Example;
 using Steamworks;
@@ -104,8 +103,7 @@ namespace RalbeTec.SMC.Tests
         {
             Game.EnterLevel();
             // The level loaded on the way back holds a falling-ground trap for LevelManager to reset.
-            Action level = typeof(Scenes).GetMethod("Level", BindingFlags.NonPublic | BindingFlags.Static).CreateDelegate<Action>();
-            Engine.AddScene("Level 1", () => { level(); AddTrap(); });
+            Engine.AddScene("Level 1", () => { Scenes.Level(); AddTrap(); });
 
             Game.Play("axis Horizontal 1", "wait 3", "axis Horizontal 0", "wait 4", "axis Horizontal 1", "wait 2", "axis Horizontal 0");
             Assert.True(Game.Manager.inCubicMatrixRoom);
