@@ -329,6 +329,7 @@ namespace RalbeTec.SMC.Example
             GameObject sticks = Obj("JoystickCanvas", go, x, y, false);
             Player player = go.AddComponent<Player>();
             player.JoystickMobileCanvas = sticks;
+            player.Body = Obj("Body", go, x, y).AddComponent<Renderer>();
             player.leftJoystick = Obj("LeftJoystick", sticks).AddComponent<Joystick>();
             player.rightJoystick = Obj("RightJoystick", sticks).AddComponent<Joystick>();
             player.FixedJoystick = Obj("FixedJoystick", sticks).AddComponent<Joystick>();
