@@ -127,7 +127,7 @@ public class StoreDataManager : MonoBehaviour {
                 saveData.quaternionKeyValuePairLists.TrySetValue (quaternions.key[i], value);
             }
         } else {
-            // No file holds nothing: the keys of another slot must not be read back.
+            // A missing file holds no keys, so another slot's keys are not read back.
             saveData.Reset ();
             GameManager.Instance.ResetGame ();
         }

@@ -135,8 +135,8 @@ namespace Steamworks
             });
         }
 
-        /// <summary>Global takes ranks nRangeStart..nRangeEnd (from 1), GlobalAroundUser the same
-        /// offsets around the user's rank, Friends the user's own entry, Users none.</summary>
+        /// <summary>Global (the only request the game makes) takes ranks nRangeStart..nRangeEnd,
+        /// from 1.</summary>
         public static SteamAPICall_t DownloadLeaderboardEntries(SteamLeaderboard_t hSteamLeaderboard, ELeaderboardDataRequest eLeaderboardDataRequest, int nRangeStart, int nRangeEnd)
         {
             return SteamAPI.Ask(() =>
@@ -146,18 +146,7 @@ namespace Steamworks
                 if (board == null)
                     return result;
                 List<KeyValuePair<ulong, int>> rows = Ranked(board);
-                int own = RankOf(board, SteamUser.LocalUser), first = 1, last = 0;
-                switch (eLeaderboardDataRequest)
-                {
-                    case ELeaderboardDataRequest.k_ELeaderboardDataRequestGlobal:
-                        first = nRangeStart; last = nRangeEnd; break;
-                    case ELeaderboardDataRequest.k_ELeaderboardDataRequestGlobalAroundUser:
-                        if (own > 0) { first = own + nRangeStart; last = own + nRangeEnd; }
-                        break;
-                    case ELeaderboardDataRequest.k_ELeaderboardDataRequestFriends:
-                        if (own > 0) { first = own; last = own; }
-                        break;
-                }
+                int first = nRangeStart, last = nRangeEnd;
                 List<LeaderboardEntry_t> entries = new List<LeaderboardEntry_t>();
                 for (int rank = Math.Max(first, 1); rank <= Math.Min(last, rows.Count); rank++)
                     entries.Add(new LeaderboardEntry_t { m_steamIDUser = new CSteamID(rows[rank - 1].Key), m_nGlobalRank = rank, m_nScore = rows[rank - 1].Value });

@@ -64,8 +64,5 @@ namespace Steamworks
     public enum ELeaderboardDataRequest
     {
         k_ELeaderboardDataRequestGlobal = 0,
-        k_ELeaderboardDataRequestGlobalAroundUser = 1,
-        k_ELeaderboardDataRequestFriends = 2,
-        k_ELeaderboardDataRequestUsers = 3,
     }
 }
