@@ -187,9 +187,9 @@ namespace RalbeTec.SMC.Example
 
         public static void Level()
         {
-            NewPlayer(0, 0);
+            GameObject player = NewPlayer(0, 0);
             NewUI(true);
-            NewCamera();
+            NewCamera(player.transform);
 
             Trigger("MazeEntrance", null, 3, 0, 1, 4).AddComponent<MazeController>();
 
@@ -286,7 +286,8 @@ namespace RalbeTec.SMC.Example
             GameObject figure = Panel("SquareFigureAnswers", room, false);
             Set(Obj("SquareFigureQuestion", figure).AddComponent<SquareFigureQueston>(), "m_CubicMatrix", matrix,
                 "m_SymbolsAnswerButtons", Images(Panel("FigureButtons", figure, false), 3), "m_Timer", timer,
-                "m_RiddleTipContainer", tips, "m_Riddletip_pieces", Images(Obj("FigureTips", tips), 6));
+                "m_RiddleTipContainer", tips, "m_Riddletip_pieces", Images(Obj("FigureTips", tips), 6),
+                "m_FakeMatrixCubicUI", fake, "m_FakeTitleText", fakeTitle, "m_FakeSubtitleText", fakeSubtitle);
 
             Set(matrix, "m_ReturnText", Texts2(back), "m_OpenCubicMatrixText", Texts2(open), "m_StandartAnswerContainer", answers,
                 "m_EndGameContainer", Panel("EndGame", room, false), "m_MathAnswerContainer", math,
@@ -311,13 +312,13 @@ namespace RalbeTec.SMC.Example
 
         static void NewRoom()
         {
-            NewPlayer(0, 0);
+            GameObject player = NewPlayer(0, 0);
             NewUI(false);
-            NewCamera();
+            NewCamera(player.transform);
             Obj("MazeController").AddComponent<MazeController>();
         }
 
-        static void NewPlayer(float x, float y)
+        static GameObject NewPlayer(float x, float y)
         {
             GameObject go = Obj("Player", null, x, y);
             go.tag = "Player";
@@ -335,6 +336,7 @@ namespace RalbeTec.SMC.Example
             player.FixedJoystick = Obj("FixedJoystick", sticks).AddComponent<Joystick>();
             Set(player, "audioTicTac", Obj("TicTac", go, x, y).AddComponent<AudioSource>(),
                 "audioClips", new List<AudioClip> { Clip("BoostCharged"), Clip("BoostUsed") });
+            return go;
         }
 
         static void NewUI(bool level)
@@ -351,14 +353,22 @@ namespace RalbeTec.SMC.Example
             }
         }
 
-        static void NewCamera()
+        static void NewCamera(Transform player)
         {
-            MainCamera();
+            MainCamera().gameObject.AddComponent<CinemachineBrain>();
             GameObject go = Obj("CameraController");
+            // Zoomed in (8) unless the automatic zoom raises the zoom-out camera (10) while standing.
+            CinemachineVirtualCamera zoomIn = Obj("CM ZoomIn", go).AddComponent<CinemachineVirtualCamera>();
+            zoomIn.m_Lens.OrthographicSize = 8f;
+            zoomIn.Follow = player;
+            CinemachineVirtualCamera zoomOut = Obj("CM ZoomOut", go).AddComponent<CinemachineVirtualCamera>();
+            zoomOut.m_Lens.OrthographicSize = 10f;
+            zoomOut.Priority = 9;
+            zoomOut.Follow = player;
+            CinemachineVirtualCamera cubicMatrix = Obj("CM CubicMatrix", go).AddComponent<CinemachineVirtualCamera>();
+            cubicMatrix.enabled = false;
             Set(go.AddComponent<CameraController>(),
-                "m_ZoomIn", Obj("CM ZoomIn", go).AddComponent<CinemachineVirtualCamera>(),
-                "m_ZoomOut", Obj("CM ZoomOut", go).AddComponent<CinemachineVirtualCamera>(),
-                "m_CubicMatrixCam", Obj("CM CubicMatrix", go).AddComponent<CinemachineVirtualCamera>(),
+                "m_ZoomIn", zoomIn, "m_ZoomOut", zoomOut, "m_CubicMatrixCam", cubicMatrix,
                 "m_AudioSource", go.AddComponent<AudioSource>(),
                 "m_RelaxingMusic", Clip("RelaxingMusic"), "m_CaveMusic", Clip("CaveMusic"));
         }

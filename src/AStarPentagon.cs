@@ -70,6 +70,7 @@ namespace RalbeTec.SMC
         private List<Trigger> m_Triggers = new List<Trigger>(2);
 
         public bool AttackCoolDown;
+        private bool coolingDown;
        
        
         private RaycastHit2D hit;
@@ -200,10 +201,10 @@ namespace RalbeTec.SMC
                     Attack();
                     break;
             }
-            // Runs on every physics step while the cooldown is set, so many CoolDown coroutines
-            // run at once; the first to finish clears the flag after 20 seconds.
-            if (AttackCoolDown)
+            // One CoolDown per block or bite; it clears the flag after 20 seconds.
+            if (AttackCoolDown && !coolingDown)
             {
+                coolingDown = true;
                 StartCoroutine("CoolDown");
             }
         }
@@ -218,6 +219,7 @@ namespace RalbeTec.SMC
             // Cooldown length in seconds.
             yield return new WaitForSeconds(20);
                 AttackCoolDown = false;
+                coolingDown = false;
         }
 
 

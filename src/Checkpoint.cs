@@ -65,9 +65,7 @@ namespace RalbeTec.SMC
         {
             checkpointBaloon.SetActive(true);
 
-            // The length checked belongs to the cubic matrix question set, while the typed text
-            // comes from the checkpoint set.
-            if (Singleton<GameManager>.Instance.GameData.Text_CubicMatrixStandartQuestions.GetTextArrayLength() > 0)
+            if (Singleton<GameManager>.Instance.GameData.Text_CheckpointStandartQuestions.GetTextArrayLength() > 0)
             {
                 StartCoroutine(Singleton<GameManager>.Instance.GameData.Text_CheckpointStandartQuestions.AnimTextTyping(textIndex, CheckpointText, m_StandartAnswerContainer, m_StandartAnswerContainer.transform.GetChild(1).gameObject));
             }

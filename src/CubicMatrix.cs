@@ -205,9 +205,7 @@ namespace RalbeTec.SMC
                         }
                         else if (curPuzzle.Type.Equals(PuzzleType.Symbols))
                         {
-                            // The symbols container is shown but the object passed with it comes
-                            // from the riddle container.
-                            StartCoroutine(Singleton<GameManager>.Instance.GameData.Text_CubicMatrixStandartQuestions.AnimTextTyping(textIndex, CubicMatrixText, m_SymbolsAnswerContainer, m_RiddleAnswerContainer.transform.GetChild(0).gameObject));
+                            StartCoroutine(Singleton<GameManager>.Instance.GameData.Text_CubicMatrixStandartQuestions.AnimTextTyping(textIndex, CubicMatrixText, m_SymbolsAnswerContainer, m_SymbolsAnswerContainer.transform.GetChild(0).gameObject));
                         }
                     }
                 }

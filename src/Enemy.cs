@@ -40,9 +40,7 @@ namespace RalbeTec.SMC
                 // Counts up in seconds while the player is within sight distance and stops
                 // counting outside it.
                 coolDown += 1f * Time.deltaTime;
-                // Below 0.2 also fires, so right after a reset, or when first in range, it tries
-                // to shoot every frame until a shot clears the counter.
-                if (coolDown > m_ShootRate || coolDown < 0.2f)
+                if (coolDown > m_ShootRate)
                 {
                     Shoot();
                 }

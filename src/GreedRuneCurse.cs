@@ -28,8 +28,9 @@ namespace RalbeTec.SMC
         {
             if (coll.tag == m_ActivateWithTag)
             {
-                // Each entry starts its own repeating check, two seconds later and every half
-                // second after; nothing here cancels it.
+                // Each entry restarts the one repeating check, two seconds later and every half
+                // second after.
+                CancelInvoke("CheckCubics");
                 InvokeRepeating("CheckCubics", 2, 0.5f);
             }
         }
@@ -47,22 +48,18 @@ namespace RalbeTec.SMC
             int curCubicsDesactived = 0;
             foreach (GameObject obj in m_CursedCubics)
             {
-                // The count is checked before the current cube is added. With the default of 10,
-                // the trigger needs 9 inactive cubes to have been counted before a later one in
-                // the list is reached. After that it fires on every remaining cube in the loop,
-                // and again on each check.
-                if (gameObject.activeInHierarchy)
-                {
-                    if (curCubicsDesactived > m_CubicsToApplyCurse - 2)
-                    {
-                        m_ObjectToTrigger.OnTriggerActivated(gameObject);
-                    }
-                }
-
                 if (!obj.activeInHierarchy)
                 {
                     curCubicsDesactived++;
                 }
+            }
+
+            // Fires once, when enough of its cubes are collected while the rune is active; the
+            // rune is then spent.
+            if (gameObject.activeInHierarchy && curCubicsDesactived >= m_CubicsToApplyCurse)
+            {
+                m_ObjectToTrigger.OnTriggerActivated(gameObject);
+                Destroy(this);
             }
         }
     }

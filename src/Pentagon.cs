@@ -98,6 +98,7 @@ namespace RalbeTec.SMC
         private float timeToStopAttack;
 
         public bool AttackCoolDown;
+        private bool coolingDown;
 
         public bool BeginToGoBack;
         public bool IsGoingBackToLair;
@@ -186,10 +187,10 @@ namespace RalbeTec.SMC
                     GoBackToLair();
                     break;
             }
-            if (AttackCoolDown)
+            // One CoolDown per block; it clears the flag after 20 seconds.
+            if (AttackCoolDown && !coolingDown)
             {
-                // Starts a new CoolDown coroutine on every step while the flag is set; the first
-                // to finish clears it after 20 seconds.
+                coolingDown = true;
                 StartCoroutine("CoolDown");
             }
         }
@@ -204,6 +205,7 @@ namespace RalbeTec.SMC
             // Cooldown length in seconds.
             yield return new WaitForSeconds(20);
                 AttackCoolDown = false;
+                coolingDown = false;
         }
 
         /// <summary>

@@ -127,10 +127,8 @@ namespace RalbeTec.SMC
 
                             if (!Singleton<GameManager>.Instance.inCubicMatrixRoom)
                             {
-                                if (Input.GetButton("AutomaticZoom"))
+                                if (Input.GetButtonDown("AutomaticZoom"))
                                 {
-                                    // The toggle flips on every frame the button is held, so a
-                                    // long press can leave it either way.
                                     zoomAutomatic = !zoomAutomatic;
                                 }
 
@@ -205,7 +203,7 @@ namespace RalbeTec.SMC
 
                             if (!Singleton<GameManager>.Instance.inCubicMatrixRoom)
                             {
-                                if (Input.GetButton("AutomaticZoom"))
+                                if (Input.GetButtonDown("AutomaticZoom"))
                                 {
                                     zoomAutomatic = !zoomAutomatic;
                                 }
@@ -496,9 +494,8 @@ namespace RalbeTec.SMC
                 anim.SetBool("BombEnabled", true);
                 yield return new WaitForSeconds(1f);
                 bombTimer++;
-                // The pitch rises once, when 15 seconds are left on the count, and only for
-                // whole-number timers.
-                if(bombTimer == (timer - 15))
+                // The pitch rises once, at the first second with 15 seconds or fewer left.
+                if(bombTimer == Mathf.CeilToInt(timer - 15))
                 {
                     Singleton<AudioManager>.Instance.SetTimerPitch(1.2f);
                 }

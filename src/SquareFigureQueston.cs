@@ -1,4 +1,6 @@
+using System.Collections;
 using System.Collections.Generic;
+using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -25,6 +27,12 @@ namespace RalbeTec.SMC
         private GameObject m_RiddleTipContainer;
         [SerializeField]
         private List<UnityEngine.UI.Image> m_Riddletip_pieces;
+        [SerializeField]
+        private GameObject m_FakeMatrixCubicUI;
+        [SerializeField]
+        private TextMeshProUGUI m_FakeTitleText;
+        [SerializeField]
+        private TextMeshProUGUI m_FakeSubtitleText;
 
         private void Start()
         {
@@ -112,6 +120,14 @@ namespace RalbeTec.SMC
         private void GameOver()
         {
             Singleton<Player>.Instance.Die(DeathType.Explode, "RiddleSquareFigure", 1f);
+        }
+        private IEnumerator FakeCubicMatrix()
+        {
+            m_FakeTitleText.text = Singleton<GameManager>.Instance.GameData.Text_UIFakeCubicMatrix.GetTextOutput(0);
+            m_FakeSubtitleText.text = Singleton<GameManager>.Instance.GameData.Text_UIFakeCubicMatrix.GetTextOutput(1);
+            m_FakeMatrixCubicUI.SetActive(true);
+            yield return new WaitForSeconds(3);
+            Singleton<Player>.Instance.Die(DeathType.Explode, "FakeRiddleSquareFigure", 1f);
         }
     }
 }

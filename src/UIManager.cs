@@ -160,9 +160,7 @@ namespace RalbeTec.SMC
         public string FloatToTime(float toConvert)
         {
             System.TimeSpan t = System.TimeSpan.FromSeconds(toConvert);
-            // Exactly 3600 s falls in the minutes branch, and t.Minutes then reads 0, so it shows
-            // "00:00".
-            if (toConvert > 3600f)
+            if (toConvert >= 3600f)
             {
                 return string.Format("{0:D2}:{1:D2}:{2:D2}", t.Hours, t.Minutes, t.Seconds);
             }

@@ -82,9 +82,10 @@ namespace RalbeTec.SMC
                             // A rank of zero or less shows "NO RECORDS YET!" in place of a row.
                             if (entry.m_nGlobalRank > 0)
                             {
-                                // In this mode the row is created but no text is filled in.
                                 GameObject item = Instantiate(m_LeaderboardLineEntriePrefab, m_ContentTemp[(int)mode].transform);
-                                HeathenEngineering.SteamTools.BasicLeaderboardEntry uiObj = item.GetComponent<HeathenEngineering.SteamTools.BasicLeaderboardEntry>();
+                                UI_Leaderboard_ListEntry leaderboardItem = item.GetComponent<UI_Leaderboard_ListEntry>();
+                                leaderboardItem.PlayerIDText.text = entry.m_nGlobalRank + ". " + SteamFriends.GetFriendPersonaName(entry.m_steamIDUser);
+                                leaderboardItem.ScoreTxt.text = entry.m_nScore.ToString();
                             }
                             else
                             {

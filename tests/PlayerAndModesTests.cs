@@ -22,12 +22,17 @@ namespace RalbeTec.SMC.Tests
             Game.Play("axis Vertical -1");
             Assert.Equal(-1f, anim.GetFloat("Vertical"));
 
-            Game.Play("press AutomaticZoom", "release AutomaticZoom");
+            Game.Play("axis Vertical 0", "axis Horizontal 0", "axis VerticalZoom 1", "wait 0.3");
+            Assert.InRange(Camera.main.orthographicSize, 8.5f, 9.5f);
+            Game.Play("wait 0.6", "axis VerticalZoom 0");
+            Assert.Equal(10f, Camera.main.orthographicSize);
+            Assert.Equal((Vector2)p.transform.position, (Vector2)Camera.main.transform.position);
+
+            // Held for several frames, one press still flips the automatic zoom once.
+            Game.Play("axis Horizontal 1", "press AutomaticZoom", "wait 0.1", "release AutomaticZoom");
             Assert.Equal(9, Cam("CM ZoomOut").Priority);
-            Game.Play("axis Horizontal 0", "axis Vertical 0");
+            Game.Play("axis Horizontal 0");
             Assert.Equal(10, Cam("CM ZoomOut").Priority);
-            Game.Play("press AutomaticZoom", "release AutomaticZoom", "axis VerticalZoom 1");
-            Assert.Equal(8.06f, Cam("CM ZoomIn").m_Lens.OrthographicSize, 3);
             Assert.Empty(Engine.Errors);
         }
 
@@ -295,6 +300,23 @@ namespace RalbeTec.SMC.Tests
             Assert.Equal("TimeBomb", Game.Data.Stage_LastKilledBy);
             Assert.True(anim.GetBool("DeathExplode"));
             Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
+        public void TimeForLife_AfterADeathTheBombSpeedsUpWithFifteenSecondsLeft()
+        {
+            Game.EnterLevel(GameMode.TimeForLife);
+            Game.Play("axis Horizontal 1", "wait 0.6", "axis Horizontal -1", "wait 0.35", "axis Horizontal 0", "axis Vertical -1", "wait 0.8", "axis Vertical 0");
+            Assert.True(Singleton<Player>.Instance.Dead);
+            Game.Play("wait 4", "axis Horizontal 1", "wait 0.6", "axis Horizontal 0");
+            Assert.NotEqual(0f, Game.Manager.BaseTime % 1f);
+            while (Game.Manager.Timer > 15.2f)
+            {
+                Engine.Step();
+            }
+            Assert.Equal(0.9f, Pitch());
+            Game.Play("wait 1.3");
+            Assert.Equal(1.2f, Pitch());
         }
 
         [Fact]

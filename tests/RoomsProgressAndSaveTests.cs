@@ -8,6 +8,7 @@ using Steamworks;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Analytics;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -234,7 +235,15 @@ namespace RalbeTec.SMC.Tests
         {
             Game.EnterLevel();
             ToCubicMatrix();
-            Ask(PuzzleType.Symbols);
+            // Its own buttons are handed on for selection as soon as they show.
+            Game.Data.Puzzles[0].Type = PuzzleType.Symbols;
+            Game.Play("call CubicMatrix ShowSecondQuestion");
+            for (int i = 0; i < 500 && !On("SymbolsAnswers"); i++)
+            {
+                Engine.Step();
+            }
+            Assert.Same(Obj("SymbolsAnswers").transform, EventSystem.current.firstSelectedGameObject.transform.parent);
+            Game.Play("wait 4");
             SymbolsQuestion question = Object.FindObjectOfType<SymbolsQuestion>();
             int[] order = Enumerable.Range(1, 3).Select(s => ButtonOf("SymbolButtons", s)).ToArray();
             Assert.Equal(new[] { 1, 2, 3 }, order.OrderBy(b => b));
@@ -275,6 +284,15 @@ namespace RalbeTec.SMC.Tests
             Ask(PuzzleType.Figure);
             Object.FindObjectOfType<SquareFigureQueston>().SelectSymbol(ButtonOf("FigureButtons", 2));
             AssertDiedBy("RiddleSquareFigure");
+
+            Game.EnterLevel();
+            ToCubicMatrix(false);
+            Ask(PuzzleType.Figure);
+            Object.FindObjectOfType<SquareFigureQueston>().SelectSymbol(ButtonOf("FigureButtons", 1));
+            Assert.True(On("FakeCubicMatrixUI") && !On("StageClearScreen"));
+            Assert.Equal("A fake matrix!", Obj("Title").GetComponent<TextMeshProUGUI>().text);
+            Game.Play("wait 3.1");
+            AssertDiedBy("FakeRiddleSquareFigure");
         }
 
         [Fact]
@@ -331,10 +349,12 @@ namespace RalbeTec.SMC.Tests
         }
 
         [Fact]
-        public void Checkpoint_CountsOneSavePerLevel()
+        public void Checkpoint_AsksItsOwnQuestionAndCountsOneSavePerLevel()
         {
             Game.EnterLevel();
+            Game.Data.Text_CubicMatrixStandartQuestions.TextArray.Clear();
             ToCheckpoint();
+            Assert.Equal("Shall I keep your progress?", Object.FindObjectOfType<Checkpoint>().CheckpointText.text);
             Game.Play("call Checkpoint SaveCheckpoint", "wait 5");
             ToCheckpoint();
             Game.Play("call Checkpoint SaveCheckpoint", "wait 5");
@@ -473,10 +493,12 @@ namespace RalbeTec.SMC.Tests
             GameObject screen = Obj("LeaderboardScreen");
             for (int pass = 0; pass < 2; pass++)
             {
-                UI_Leaderboard_ListEntry row = Assert.Single(Obj("HardCore").GetComponentsInChildren<UI_Leaderboard_ListEntry>());
-                Assert.Equal("1. " + SteamFriends.GetFriendPersonaName(SteamUser.GetSteamID()), row.PlayerIDText.text);
-                Assert.Equal("200", row.ScoreTxt.text);
-                Assert.Single(Obj("Adventure").GetComponentsInChildren<BasicLeaderboardEntry>());
+                foreach (string board in new[] { "HardCore", "Adventure" })
+                {
+                    UI_Leaderboard_ListEntry row = Assert.Single(Obj(board).GetComponentsInChildren<UI_Leaderboard_ListEntry>());
+                    Assert.Equal("1. " + SteamFriends.GetFriendPersonaName(SteamUser.GetSteamID()), row.PlayerIDText.text);
+                    Assert.Equal("200", row.ScoreTxt.text);
+                }
                 Assert.Empty(Obj("TimeForLife").GetComponentsInChildren<UI_Leaderboard_ListEntry>());
                 TextMeshProUGUI[] loading = screen.GetComponentsInChildren<TextMeshProUGUI>().Where(t => t.name == "LoadingText").ToArray();
                 Assert.Equal("NO RECORDS YET!", Assert.Single(loading).text);

@@ -181,6 +181,7 @@ namespace RalbeTec.SMC.Tests
             Assert.Equal("42s", ui.FloatToTime(42.7f));
             Assert.Equal("01:05", ui.FloatToTime(65f));
             Assert.Equal("01:00:05", ui.FloatToTime(3605f));
+            Assert.Equal("01:00:00", ui.FloatToTime(3600f));
         }
 
         [Fact]

@@ -204,12 +204,21 @@ namespace RalbeTec.SMC.Tests
             Engine.Run(1.1f);
             Assert.Equal((V(1, 1), V(120, 100)), (wall.transform.localScale, wall.transform.position));
 
+            // The rune fires once, when all three of its cubics are collected.
             Teleport(130, 100);
+            Teleport(140, 100);
+            Teleport(130, 100);
+            rune.transform.GetChild(1).gameObject.SetActive(false);
             Engine.Run(2.6f);
             Assert.False(cursed.GetBool("Activate"));
-            rune.transform.GetChild(1).gameObject.SetActive(false);
+            rune.transform.GetChild(2).gameObject.SetActive(false);
             Engine.Run(0.5f);
             Assert.True(cursed.GetBool("Activate"));
+            cursed.ResetTrigger("Activate");
+            Teleport(140, 100);
+            Teleport(130, 100);
+            Engine.Run(3f);
+            Assert.False(cursed.GetBool("Activate"));
         }
 
         [Fact]
@@ -335,6 +344,14 @@ namespace RalbeTec.SMC.Tests
             Assert.True(pent.AttackCoolDown);
             Engine.Run(0.6f);
             Assert.False(pent.AttackCoolDown);
+
+            // A second block right after gets its own full cooldown.
+            Game.Play("press Jump");
+            Teleport(Body(pent).position.x + 0.5f, Body(pent).position.y);
+            Assert.True(pent.AttackCoolDown);
+            Game.Play("release Jump");
+            Engine.Run(1f);
+            Assert.True(pent.AttackCoolDown);
         }
 
         [Fact]
@@ -408,6 +425,42 @@ namespace RalbeTec.SMC.Tests
         }
 
         [Fact]
+        public void AStarPentagon_WokenTwiceReachesAndBitesAStandingPlayerThenGoesHome()
+        {
+            AStarPentagon pent = null;
+            Trigger[] t = null;
+            Level(() =>
+            {
+                GameObject go = Obj("AStarPentagon", 100, 100);
+                pent = go.AddComponent<Rigidbody2D>().gameObject.AddComponent<Seeker>().gameObject.AddComponent<AStarPentagon>();
+                t = new[] { Trig(100, 94, pent), Trig(106, 94, pent) };
+                Set(pent, "m_Pentagon", go.AddComponent<Animator>(), "m_WayPointsContainer", Route(100, 100, 106, 100),
+                    "target", Obj("Target", 100, 100).transform, "lair", Obj("Lair", 100, 100).transform, "m_DefaultSpeed", 3f,
+                    "m_DefaultBehaviour", EnemiesBehaviour.Asleep, "m_Triggers", t, "PlayerLayer", (LayerMask)1);
+            });
+            pent.GetComponent<Animator>().SetCurrentState("Bite", 1f);
+            Teleport(106, 100);
+            pent.OnTriggerActivated(t[0].gameObject);
+            pent.OnTriggerActivated(t[1].gameObject);
+
+            Until(() => pent.AttackCoolDown);
+            Assert.True(Close(pent.transform, 106, 100, 1.2f));
+            Engine.Run(4f);
+            Assert.True(Close(pent.transform, 100, 100, 1f) && On(t[0]) && On(t[1]));
+
+            // Woken again as soon as the 20 s are over, its next bite gets its own full cooldown.
+            Engine.Run(15.9f);
+            Assert.True(pent.AttackCoolDown);
+            Until(() => !pent.AttackCoolDown);
+            Teleport(102, 100);
+            pent.OnTriggerActivated(t[0].gameObject);
+            pent.OnTriggerActivated(t[1].gameObject);
+            Until(() => pent.AttackCoolDown);
+            Engine.Run(1f);
+            Assert.True(pent.AttackCoolDown);
+        }
+
+        [Fact]
         public void J12_ShooterRatSymbols()
         {
             Animator rat = null, symbol = null;
@@ -451,6 +504,17 @@ namespace RalbeTec.SMC.Tests
             Assert.True(anim.GetBool("Slow"));
             Engine.Run(0.5f);
             Assert.False(anim.GetBool("Slow"));
+
+            // In sight, it fires once per its two-second rate.
+            Teleport(105, 100);
+            Until(() => Game.Find("Bullet(Clone)") != null);
+            HashSet<Bullet> fired = new HashSet<Bullet>();
+            for (int i = 0; i < 95; i++)
+            {
+                Engine.Step();
+                fired.UnionWith(UnityEngine.Object.FindObjectsOfType<Bullet>());
+            }
+            Assert.Single(fired);
         }
 
         static (FallingGround, Trigger[], Animator[]) Bridge(float speed, int triggers)
@@ -489,6 +553,7 @@ namespace RalbeTec.SMC.Tests
         {
             GameObject bullet = Box("Bullet", 0, 0);
             bullet.GetComponent<BoxCollider2D>().size = new Vector2(0.3f, 0.3f);
+            bullet.layer = 2;
             BulletData data = ScriptableObject.CreateInstance<BulletData>();
             data.BulletSpeed = 10f;
             Engine.MakePrefab(Add<Bullet>(bullet, "m_BulletData", data, "m_BulletType", type).gameObject);

@@ -1,5 +1,6 @@
 // Stand-in for the A* Pathfinding Project: its graph has no obstacles, so a path is the straight
-// segment from start to end. As in the package, the callback comes on a later frame.
+// segment from start to end. As in the package, the callback comes on a later frame, and the path
+// counts as returned (IsDone) only after the callback.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -37,8 +38,11 @@ namespace Pathfinding
             if (pending != null)
             {
                 Path done = pending;
-                pending = null;
                 callback?.Invoke(done);
+                if (pending == done)
+                {
+                    pending = null;
+                }
             }
         }
     }

@@ -92,6 +92,7 @@ public static class Engine
             RunCoroutines(false);
             RunInvokes();
             PlayableDirector.CheckAll();
+            ForEachScript("LateUpdate");
             RunCoroutines(true);
             RunDestroys();
         }
