@@ -392,14 +392,7 @@ namespace RalbeTec.SMC.Tests
         public void AStarPentagon_PatrolsInALoopAttacksOnSightAndBiteSendsItHome()
         {
             AStarPentagon pent = null;
-            Level(() =>
-            {
-                GameObject go = Obj("AStarPentagon", 100, 100);
-                pent = go.AddComponent<Rigidbody2D>().gameObject.AddComponent<Seeker>().gameObject.AddComponent<AStarPentagon>();
-                Set(pent, "m_Pentagon", go.AddComponent<Animator>(), "m_WayPointsContainer", Route(100, 100, 106, 100, 106, 106),
-                    "target", Obj("Target", 100, 100).transform, "lair", Obj("Lair", 100, 100).transform, "m_DefaultSpeed", 3f,
-                    "m_DefaultBehaviour", EnemiesBehaviour.Patrol, "m_Triggers", new[] { Trig(100, 94, pent), Trig(106, 94, pent) }, "PlayerLayer", (LayerMask)1);
-            });
+            Level(() => pent = NewAStarPentagon(EnemiesBehaviour.Patrol, Route(100, 100, 106, 100, 106, 106)).Item1);
             Transform target = Field<Transform>(pent, "target");
             Animator anim = pent.GetComponent<Animator>();
             anim.SetCurrentState("Bite", 1f);
@@ -427,17 +420,8 @@ namespace RalbeTec.SMC.Tests
         [Fact]
         public void AStarPentagon_WokenTwiceReachesAndBitesAStandingPlayerThenGoesHome()
         {
-            AStarPentagon pent = null;
-            Trigger[] t = null;
-            Level(() =>
-            {
-                GameObject go = Obj("AStarPentagon", 100, 100);
-                pent = go.AddComponent<Rigidbody2D>().gameObject.AddComponent<Seeker>().gameObject.AddComponent<AStarPentagon>();
-                t = new[] { Trig(100, 94, pent), Trig(106, 94, pent) };
-                Set(pent, "m_Pentagon", go.AddComponent<Animator>(), "m_WayPointsContainer", Route(100, 100, 106, 100),
-                    "target", Obj("Target", 100, 100).transform, "lair", Obj("Lair", 100, 100).transform, "m_DefaultSpeed", 3f,
-                    "m_DefaultBehaviour", EnemiesBehaviour.Asleep, "m_Triggers", t, "PlayerLayer", (LayerMask)1);
-            });
+            (AStarPentagon pent, Trigger[] t) = (null, null);
+            Level(() => (pent, t) = NewAStarPentagon(EnemiesBehaviour.Asleep, Route(100, 100, 106, 100)));
             pent.GetComponent<Animator>().SetCurrentState("Bite", 1f);
             Teleport(106, 100);
             pent.OnTriggerActivated(t[0].gameObject);
@@ -560,6 +544,17 @@ namespace RalbeTec.SMC.Tests
             GameObject enemy = Obj("Shooter", 100, 100);
             Add<Enemy>(enemy, "m_BulletSpawnPoint", Obj("Muzzle", 101, 100, enemy).transform, "m_Bullet", bullet);
             return wall;
+        }
+
+        /// <summary>An A* pentagon with its lair at (100, 100), walking the route, woken by triggers at (100, 94) and (106, 94).</summary>
+        static (AStarPentagon, Trigger[]) NewAStarPentagon(EnemiesBehaviour behaviour, GameObject route)
+        {
+            GameObject go = Obj("AStarPentagon", 100, 100);
+            AStarPentagon pent = go.AddComponent<Rigidbody2D>().gameObject.AddComponent<Seeker>().gameObject.AddComponent<AStarPentagon>();
+            Trigger[] t = { Trig(100, 94, pent), Trig(106, 94, pent) };
+            return (Set(pent, "m_Pentagon", go.AddComponent<Animator>(), "m_WayPointsContainer", route,
+                "target", Obj("Target", 100, 100).transform, "lair", Obj("Lair", 100, 100).transform, "m_DefaultSpeed", 3f,
+                "m_DefaultBehaviour", behaviour, "m_Triggers", t, "PlayerLayer", (LayerMask)1), t);
         }
 
         static GameObject Route(params float[] xy)
