@@ -110,8 +110,9 @@ namespace RalbeTec.SMC
         public void LoadNextLevel()
         {
             // Blocks repeated level-complete triggers; it is cleared only once the new scene has
-            // loaded.
-            if (!isLoadingNextLevel)
+            // loaded. A trigger during a fade is dropped whole, as FadeAndLoadScene would drop
+            // its scene.
+            if (!isLoadingNextLevel && !isFading)
             {
                 isLoadingNextLevel = true;
                 if (Singleton<GameManager>.Instance.AnalyticsObjRef.activeInHierarchy)
@@ -373,11 +374,11 @@ namespace RalbeTec.SMC
                 yield return null;
             }
 
-            // The fade is now over so set the fading flag.
-            isFading = false;
-            SetInteractivity(true);
-            // Make sure that nothing can be clicked when faded out of view.
-            m_FaderCanvasGroup.blocksRaycasts = false;
+            // The fade is now over; a black screen still hides a scene switch, so the flag,
+            // the navigation block and the raycast block stay until it fades back.
+            isFading = finalAlpha > 0f;
+            SetInteractivity(finalAlpha == 0f);
+            m_FaderCanvasGroup.blocksRaycasts = finalAlpha > 0f;
         }
 
         private IEnumerator FadeUnscaledLoading(float finalAlpha)
@@ -399,8 +400,8 @@ namespace RalbeTec.SMC
                 yield return null;
             }
 
-            // The fade is now over so set the fading flag.
-            isFading = false;
+            // The fade is now over; while the loading screen shows, the switch is still running.
+            isFading = finalAlpha > 0f;
             // Make sure that nothing can be clicked when faded out of view.
             m_LoadingCanvas.blocksRaycasts = false;
         }

@@ -399,6 +399,29 @@ namespace RalbeTec.SMC.Tests
         }
 
         [Fact]
+        public void SceneSwitch_KeepsTheScreenBlockedAndDropsRequestsUntilItsFadeIsBack()
+        {
+            Game.EnterLevel();
+            CanvasGroup loading = Obj("LoadingCanvas").GetComponent<CanvasGroup>();
+            Game.Play("call SceneLoadManager LoadLevel 2");
+            while (!Mathf.Approximately(loading.alpha, 1f))
+            {
+                Engine.Step();
+            }
+            Engine.Step();
+            Assert.True(Obj("Fader").GetComponent<CanvasGroup>().blocksRaycasts);
+            Assert.False(Object.FindObjectOfType<EventSystem>().sendNavigationEvents);
+            Game.Play("call SceneLoadManager LoadLevel 3", "wait 5");
+            Assert.Equal(("Level 2", 2), (Scene, SceneManager.sceneCount));
+
+            // A level complete during the closing fade is dropped whole; the next one loads Level 2.
+            Game.Play("call SceneLoadManager LoadLevel 1", "wait 3.5", "call SceneLoadManager LoadNextLevel", "wait 3",
+                "call SceneLoadManager LoadNextLevel", "wait 5");
+            Assert.Equal(("Level 2", 2), (Scene, Game.Data.curLevel));
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
         public void SetLevelCompleted_UnlocksTheModesAchievementsWhenTheCountRisesWithSteamOn()
         {
             Game.Start();
