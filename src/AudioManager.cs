@@ -33,9 +33,15 @@ namespace RalbeTec.SMC {
             MusicGroup.audioMixer.SetFloat ("masterVolume", volumeInDb);
         }
 
+        private float unmutedMasterVolume;
+
         public void MuteMaster () {
             MusicGroup.audioMixer.GetFloat ("masterVolume", out float curVolume);
-            float newVolume = curVolume < 0 ? 0f : -80f;
+            // Muting keeps the volume the player set, and unmuting gives it back.
+            if (curVolume > -80f) {
+                unmutedMasterVolume = curVolume;
+            }
+            float newVolume = curVolume > -80f ? -80f : unmutedMasterVolume;
 
             MusicGroup.audioMixer.SetFloat ("masterVolume", newVolume);
         }

@@ -223,11 +223,12 @@ namespace RalbeTec.SMC.Tests
             audio.SetMasterVolume(100f);
             Assert.Equal(20f, Mixer("masterVolume"), 3);
 
-            audio.SetMasterVolume(1f);
+            // Unmuting gives back the volume that was set, not full volume.
+            audio.SetMasterVolume(0.5f);
             audio.MuteMaster();
             Assert.Equal(-80f, Mixer("masterVolume"));
             audio.MuteMaster();
-            Assert.Equal(0f, Mixer("masterVolume"));
+            Assert.Equal(-6.0206f, Mixer("masterVolume"), 3);
         }
 
         [Fact]
