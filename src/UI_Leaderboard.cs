@@ -47,7 +47,7 @@ namespace RalbeTec.SMC
                     // Old rows are removed by destroying the holder object, which is made again
                     // below. Destroy happens at the end of the frame, so the holder counts as null
                     // only after that.
-                    if (m_ContentTemp != null && m_ContentTemp.Count > 0 && m_ContentTemp[(int)mode].transform.childCount > 0)
+                    if (m_ContentTemp != null && m_ContentTemp.Count > (int)mode && m_ContentTemp[(int)mode] != null && m_ContentTemp[(int)mode].transform.childCount > 0)
                         Destroy(m_ContentTemp[(int)mode].gameObject);
 
                     while (Leaderboard.AdventureLeaderboardEntries == null)
@@ -59,8 +59,7 @@ namespace RalbeTec.SMC
                     m_EntriesContainer[(int)mode].SetActive(true);
                     if (Leaderboard.AdventureLeaderboardEntries.Length > 0)
                     {
-                        // Adds a holder when the list does not reach this index yet. With one Add
-                        // per mode, the modes must finish in order for the indexes to match.
+                        // Adds a holder when the list does not reach this index yet.
                         if (m_ContentTemp.Count < (int)mode + 1)
                         {
                             m_ContentTemp.Add(new GameObject("ContentTemp"));
@@ -100,7 +99,7 @@ namespace RalbeTec.SMC
 
                     Leaderboard.HardCoreLeaderboardEntries = null;
 
-                    if (m_ContentTemp != null && m_ContentTemp.Count > 0 && m_ContentTemp[(int)mode].transform.childCount > 0)
+                    if (m_ContentTemp != null && m_ContentTemp.Count > (int)mode && m_ContentTemp[(int)mode] != null && m_ContentTemp[(int)mode].transform.childCount > 0)
                         Destroy(m_ContentTemp[(int)mode].gameObject);
 
                     while (Leaderboard.HardCoreLeaderboardEntries == null)
@@ -114,6 +113,8 @@ namespace RalbeTec.SMC
                     {
                         if (m_ContentTemp.Count < (int)mode + 1)
                         {
+                            // Empty slots for the modes still loading keep each holder at its index.
+                            m_ContentTemp.AddRange(new GameObject[(int)mode - m_ContentTemp.Count]);
                             m_ContentTemp.Add(new GameObject("ContentTemp"));
                             m_ContentTemp[(int)mode].transform.parent = m_EntriesListContent[(int)mode];
                             m_ContentTemp[(int)mode].transform.localPosition = Vector3.zero;
@@ -152,7 +153,7 @@ namespace RalbeTec.SMC
 
                     Leaderboard.TimeForLifeLeaderboardEntries = null;
 
-                    if (m_ContentTemp != null && m_ContentTemp.Count > 0 && m_ContentTemp[(int)mode].transform.childCount > 0)
+                    if (m_ContentTemp != null && m_ContentTemp.Count > (int)mode && m_ContentTemp[(int)mode] != null && m_ContentTemp[(int)mode].transform.childCount > 0)
                         Destroy(m_ContentTemp[(int)mode].gameObject);
 
                     while (Leaderboard.TimeForLifeLeaderboardEntries == null)
@@ -166,6 +167,8 @@ namespace RalbeTec.SMC
                     {
                         if (m_ContentTemp.Count < (int)mode + 1)
                         {
+                            // Empty slots for the modes still loading keep each holder at its index.
+                            m_ContentTemp.AddRange(new GameObject[(int)mode - m_ContentTemp.Count]);
                             m_ContentTemp.Add(new GameObject("ContentTemp"));
                             m_ContentTemp[(int)mode].transform.parent = m_EntriesListContent[(int)mode];
                             m_ContentTemp[(int)mode].transform.localPosition = Vector3.zero;

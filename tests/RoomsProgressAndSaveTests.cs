@@ -532,6 +532,21 @@ namespace RalbeTec.SMC.Tests
                 screen.SetActive(true);
                 Game.Play("wait 0.5");
             }
+
+            // Boards answer in any order, and the screen may open again before one has answered.
+            Singleton<Leaderboard>.Instance.enabled = false;
+            screen.SetActive(false);
+            Engine.SetField(screen.GetComponent<UI_Leaderboard>(), "m_ContentTemp", new List<GameObject>());
+            screen.SetActive(true);
+            LeaderboardEntry_t[] best = { new LeaderboardEntry_t { m_nGlobalRank = 1, m_nScore = 300, m_steamIDUser = SteamUser.GetSteamID() } };
+            Leaderboard.HardCoreLeaderboardEntries = best;
+            Game.Play("wait 0.1");
+            screen.SetActive(false);
+            screen.SetActive(true);
+            Game.Play("wait 0.1");
+            Leaderboard.AdventureLeaderboardEntries = Leaderboard.HardCoreLeaderboardEntries = best;
+            Game.Play("wait 0.1");
+            Assert.All(new[] { "HardCore", "Adventure" }, b => Assert.Contains("300", Obj(b).GetComponentsInChildren<UI_Leaderboard_ListEntry>().Select(r => r.ScoreTxt.text)));
             Assert.Empty(Engine.Errors);
         }
 
