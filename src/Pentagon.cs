@@ -107,17 +107,8 @@ namespace RalbeTec.SMC
         /// </summary>
         void Awake()
         {
-            // Runs before m_CurBehaviour takes the default, so it tests the serialized value;
-            // ResetTriggers also reads curWaypoint, which is still unset here.
-            if (m_CurBehaviour == EnemiesBehaviour.Asleep)
-            {
-                ResetTriggers();
-            }
-
-           
             timeToStopAttack = DefaultTimeToStopAttack;
 
-            m_CurBehaviour = m_DefaultBehaviour;
             float minorDistance = Mathf.Infinity;
 
             // Fills the list with active children of the path object in hierarchy order and starts
@@ -137,6 +128,15 @@ namespace RalbeTec.SMC
                     }
                 }
             }
+
+            // Runs before m_CurBehaviour takes the default, so it tests the serialized value, and
+            // after the waypoints are read, as ResetTriggers needs curWaypoint.
+            if (m_CurBehaviour == EnemiesBehaviour.Asleep)
+            {
+                ResetTriggers();
+            }
+
+            m_CurBehaviour = m_DefaultBehaviour;
         }
 
         /// <summary>

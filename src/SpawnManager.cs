@@ -45,7 +45,7 @@ namespace RalbeTec.SMC
         void Start()
         {
             //getting the first location to spawn
-            rand = Random.Range(0, m_SpawnPointsList.Count - 1);
+            rand = Random.Range(0, m_SpawnPointsList.Count);
             if (ObjectInstantiated == null)
             {
                 ObjectInstantiated = Instantiate(m_Prefab, m_SpawnPointsList[rand].position, Quaternion.identity, m_SpawnPointsList[rand]).GetComponent<SpawnableObj>();

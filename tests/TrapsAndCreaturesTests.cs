@@ -369,20 +369,22 @@ namespace RalbeTec.SMC.Tests
 
             Engine.Step();
             Transform s = spawner.ObjectInstantiated.transform;
+            // It spawns at either point and walks to the other.
+            float from = s.position.x, to = 210 - from;
             Animator anim = s.GetComponent<Animator>();
             anim.SetCurrentState("Vanish", 1f);
             Engine.Run(9f);
-            Assert.True(Close(s, 110, 100, 1.5f) && !anim.GetBool("hide"));
+            Assert.True(Close(s, to, 100, 1.5f) && !anim.GetBool("hide"));
             Engine.Run(1.5f);
             Assert.True(anim.GetBool("hide"));
             Engine.Run(1f);
-            Assert.True(!On(s) && s.position == V(100, 100));
+            Assert.True(!On(s) && s.position == V(from, 100));
             Engine.Run(1f);
             Assert.True(On(s));
 
             Engine.Run(3.5f);
             anim.SetCurrentState("Walk", 0f);
-            Teleport(s.position.x + 3f, 100.3f);
+            Teleport(s.position.x + Mathf.Sign(to - from) * 3f, 100.3f);
             Engine.Run(0.1f);
             Assert.True(anim.GetBool("bite") && p.Dead);
             Assert.Empty(Engine.Errors);
@@ -519,6 +521,7 @@ namespace RalbeTec.SMC.Tests
                 "m_Path", Route(x + 2, 100, x + 2, 102, x + 4, 102), "m_Speed", 10f, "m_ActivateTrapRow", row);
         }
 
+        /// <summary>A pentagon on a three-waypoint route; its current behaviour keeps the serialized default, Asleep.</summary>
         static (Pentagon, Trigger[]) NewPentagon(EnemiesBehaviour behaviour, int start, float y)
         {
             Waypoints[] w = Route(100, y, 104, y, 108, y).GetComponentsInChildren<Waypoints>();
@@ -529,7 +532,7 @@ namespace RalbeTec.SMC.Tests
             Add<PentagonCollider>(body.gameObject, "m_pentagon", pent, "audioClips", new[] { new AudioClip(), new AudioClip() });
             Trigger[] t = { Trig(100, y + 6, pent), Trig(104, y + 2.5f, pent) };
             return (Set(pent, "m_Pentagon", body, "m_Target", Obj("Target", 100, y).transform, "m_Path", w[0].transform.parent, "m_DefaultSpeed", 2f,
-                "m_DefaultBehaviour", behaviour, "m_CurBehaviour", EnemiesBehaviour.GoBackToLair, "curWaypointID", start,
+                "m_DefaultBehaviour", behaviour, "curWaypointID", start,
                 "m_Triggers", t, "PlayerLayer", (LayerMask)1), t);
         }
 
