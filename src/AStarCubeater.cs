@@ -210,13 +210,13 @@ namespace RalbeTec.SMC
 
             if (target != null && seeker.IsDone())
             {
-                path = seeker.StartPath(rb.position, target.position, OnPathComplete);
+                seeker.StartPath(rb.position, target.position, OnPathComplete);
             }
         }
 
         void OnPathComplete(Path p)
         {
-            if (!path.error)
+            if (!p.error)
             {
 
                 path = p;

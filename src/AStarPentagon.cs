@@ -118,10 +118,10 @@ namespace RalbeTec.SMC
             if (target != null)
             {
                 // Seeker.IsDone is false while a request is in flight; starting another would
-                // cancel the pending one.
+                // cancel the pending one. The path is taken only once computed, in OnPathComplete.
                 if (seeker.IsDone())
                 {
-                     path = seeker.StartPath(rb.position, target.position, OnPathComplete);
+                     seeker.StartPath(rb.position, target.position, OnPathComplete);
 
                 }
                
@@ -129,9 +129,7 @@ namespace RalbeTec.SMC
         }
         void OnPathComplete(Path p)
         {
-            // Checks the error flag of the previously stored path, not of p, so a failed new path
-            // can still be stored.
-            if (!path.error)
+            if (!p.error)
             {
                 path = p;
                 // Every new path restarts at its first corner, so a path that arrives mid-walk

@@ -102,7 +102,7 @@ public class StoreDataManager : MonoBehaviour {
         SetSlot (slot);
         if (File.Exists (path)) {
             BinaryFormatter bf = new BinaryFormatter ();
-            FileStream file = File.Open (path, FileMode.Open);
+            using FileStream file = File.Open (path, FileMode.Open);
             SaveData.KeyValuePairLists<bool> boolKeys = (SaveData.KeyValuePairLists<bool>) bf.Deserialize (file);
             SaveData.KeyValuePairLists<int> intKeys = (SaveData.KeyValuePairLists<int>) bf.Deserialize (file);
             SaveData.KeyValuePairLists<string> stringKeys = (SaveData.KeyValuePairLists<string>) bf.Deserialize (file);
@@ -138,7 +138,7 @@ public class StoreDataManager : MonoBehaviour {
 
         if (File.Exists (path)) {
             BinaryFormatter bf = new BinaryFormatter ();
-            FileStream file = File.Open (path, FileMode.Open);
+            using FileStream file = File.Open (path, FileMode.Open);
             SaveData.KeyValuePairLists<bool> boolKeys = (SaveData.KeyValuePairLists<bool>) bf.Deserialize (file);
             SaveData.KeyValuePairLists<int> intKeys = (SaveData.KeyValuePairLists<int>) bf.Deserialize (file);
             SaveData.KeyValuePairLists<string> stringKeys = (SaveData.KeyValuePairLists<string>) bf.Deserialize (file);
@@ -174,7 +174,7 @@ public class StoreDataManager : MonoBehaviour {
         SetSlot (slot);
         if (File.Exists (path)) {
             BinaryFormatter bf = new BinaryFormatter ();
-            FileStream file = File.Open (path, FileMode.Open);
+            using FileStream file = File.Open (path, FileMode.Open);
             bf.Deserialize (file);
             bf.Deserialize (file);
             SaveData.KeyValuePairLists<string> stringKeys = (SaveData.KeyValuePairLists<string>) bf.Deserialize (file);
