@@ -62,13 +62,13 @@ namespace RalbeTec.SMC
 	        while(currentTime < hideTime)
 	        {
 	            transform.localScale = Vector2.Lerp(transform.localScale, hideScale, step * Time.deltaTime);
-	            transform.localPosition = Vector2.Lerp(transform.localPosition, m_HidePosition.position, step * Time.deltaTime);
+	            transform.position = Vector2.Lerp(transform.position, m_HidePosition.position, step * Time.deltaTime);
 	            coll.size = Vector2.Lerp(coll.size, Vector2.zero, step * Time.deltaTime);
 	            currentTime += Time.deltaTime;
 	            yield return null;
 	        }
 	        transform.localScale = hideScale;
-	        transform.localPosition = m_HidePosition.position;
+	        transform.position = m_HidePosition.position;
 	    }
 	
 	    private IEnumerator Show()
@@ -80,14 +80,14 @@ namespace RalbeTec.SMC
 	        while(currentTime < hideTime)
 	        {
 	            transform.localScale = Vector2.Lerp(transform.localScale, showScale, step * Time.deltaTime);
-	            transform.localPosition = Vector2.Lerp(transform.localPosition, iniPosition, step * Time.deltaTime);
+	            transform.position = Vector2.Lerp(transform.position, iniPosition, step * Time.deltaTime);
 	            // The collider is restored toward a fixed 1.4 x 0.9, not toward its size at Start.
 	            coll.size = Vector2.Lerp(coll.size, new Vector2(1.4f, 0.9f), step * Time.deltaTime);
 	            currentTime += Time.deltaTime;
 	            yield return null;
 	        }
 	        transform.localScale = showScale;
-	        transform.localPosition = iniPosition;
+	        transform.position = iniPosition;
 	    }
 	}
 }

@@ -65,12 +65,17 @@ namespace RalbeTec.SMC
                 // Iterates over a copy because items are removed from the list inside the loop.
                 foreach (IProximity item in hitUpObject.ToList())
                 {
-                    // Null entries are skipped and never removed, so they stay in the list.
-                    if (item != null)
+                    // As in range below: with the flag off, or with no IProximity, this
+                    // component's own OutOfRangeAction runs once per hit.
+                    if (m_OnRangeActivateHitObject && item != null)
                     {
                         item.OutOfRangeAction();
-                        hitUpObject.Remove(item);
                     }
+                    else
+                    {
+                        OutOfRangeAction();
+                    }
+                    hitUpObject.Remove(item);
                 }
             }
 
@@ -78,11 +83,15 @@ namespace RalbeTec.SMC
             {
                 foreach (IProximity item in hitDownObject.ToList())
                 {
-                    if (item != null)
+                    if (m_OnRangeActivateHitObject && item != null)
                     {
                         item.OutOfRangeAction();
-                        hitDownObject.Remove(item);
                     }
+                    else
+                    {
+                        OutOfRangeAction();
+                    }
+                    hitDownObject.Remove(item);
                 }
             }
 
@@ -90,11 +99,15 @@ namespace RalbeTec.SMC
             {
                 foreach (IProximity item in hitLeftObject.ToList())
                 {
-                    if (item != null)
+                    if (m_OnRangeActivateHitObject && item != null)
                     {
                         item.OutOfRangeAction();
-                        hitLeftObject.Remove(item);
                     }
+                    else
+                    {
+                        OutOfRangeAction();
+                    }
+                    hitLeftObject.Remove(item);
                 }
             }
 
@@ -102,11 +115,15 @@ namespace RalbeTec.SMC
             {
                 foreach (IProximity item in hitRightObject.ToList())
                 {
-                    if (item != null)
+                    if (m_OnRangeActivateHitObject && item != null)
                     {
                         item.OutOfRangeAction();
-                        hitRightObject.Remove(item);
                     }
+                    else
+                    {
+                        OutOfRangeAction();
+                    }
+                    hitRightObject.Remove(item);
                 }
             }
 

@@ -189,6 +189,7 @@ namespace RalbeTec.SMC.Tests
                 lever = Obj("LeverDoor", 108, 110).AddComponent<Animator>();
                 Trig(108, 100, Add<OpenDoorMechanism>(lever.gameObject, "anim", lever));
                 wall = Add<HideOnTrigger>(Box("HidingWall", 120, 100, false), "m_HidePosition", Obj("HidePosition", 120, 95).transform);
+                wall.transform.SetParent(Obj("Walls", 10, 0).transform, true);
             });
 
             Teleport(100, 100);
@@ -225,9 +226,11 @@ namespace RalbeTec.SMC.Tests
         public void J9_ProximityAndLight()
         {
             Animator[] seen = new Animator[3];
+            CountingSight own = null;
             Level(() =>
             {
                 Add<LineOfSight>(Obj("Eye", 100, 100), "m_Mask", (LayerMask)(-1), "m_OnRangeActivateHitObject", true);
+                own = Add<CountingSight>(Obj("OwnEye", 100, 100), "m_Mask", (LayerMask)(-1));
                 Box("Wall", 106, 100, false);
                 for (int i = 0; i < 3; i++)
                 {
@@ -244,7 +247,16 @@ namespace RalbeTec.SMC.Tests
             seen[1].transform.position = V(104, 103);
             Engine.Run(1.05f);
             Assert.True(!seen[0].GetBool("Hide") && seen[1].GetBool("Hide"));
+            // With the flag off, its own hooks answer: two in range, then those two out and one in.
+            Assert.Equal((3, 2), (own.In, own.Out));
             Assert.Empty(Engine.Errors);
+        }
+
+        class CountingSight : LineOfSight
+        {
+            public int In, Out;
+            protected override void InRangeAction() => In++;
+            protected override void OutOfRangeAction() => Out++;
         }
 
         [Fact]
