@@ -506,7 +506,7 @@ namespace RalbeTec.SMC
         private void SlowDesable()
         {
 
-            StopCoroutine(SlowDown());
+            StopCoroutine("SlowDown");
             anim.SetBool("Slow", false);
             m_speed = defaultSpeed;
             inSlowDown = false;
@@ -524,6 +524,10 @@ namespace RalbeTec.SMC
 
         public void DeactivateSpeedBoost()
         {
+            // Ends a running boost too, so its timer cannot reset the speed later, and frees the
+            // next use.
+            StopCoroutine("SpeedBoost");
+            usingBoost = false;
             anim.SetBool("SpeedBoost", false);
             m_speed = defaultSpeed;
         }

@@ -185,6 +185,15 @@ namespace RalbeTec.SMC.Tests
             Assert.True(anim.GetBool("Slow"));
             Game.Play("wait 3");
             Assert.False(anim.GetBool("Slow"));
+
+            // A slow bullet ends a running boost, whose 4 s then do not lift the slowdown.
+            Game.Data.BoostPoints = Game.Data.BoostPrice;
+            Game.Play("press Boost", "release Boost");
+            Shoot(p, BulletType.Slow);
+            Game.Play("wait 4");
+            float x = p.transform.position.x;
+            Game.Play("axis Horizontal 1", "wait 1", "axis Horizontal 0");
+            Assert.InRange(p.transform.position.x - x, 3f, 3.1f);
         }
 
         [Fact]
