@@ -58,15 +58,14 @@ namespace RalbeTec.SMC
             RaycastHit2D[] left = Physics2D.RaycastAll(gameObject.transform.position, Vector2.left, float.PositiveInfinity, m_Mask);
             RaycastHit2D[] right = Physics2D.RaycastAll(gameObject.transform.position, Vector2.right, float.PositiveInfinity, m_Mask);
 
-            // Every previously seen object gets OutOfRangeAction, even ones seen again below,
-            // which then get InRangeAction in the same pass.
+            // Every previous hit is answered out of range, as hits are answered in range below: by
+            // the object, or with the flag off or no IProximity by this component's own
+            // OutOfRangeAction. Ones seen again below then get InRangeAction in the same pass.
             if (hitUpObject != null && hitUpObject.Count > 0)
             {
                 // Iterates over a copy because items are removed from the list inside the loop.
                 foreach (IProximity item in hitUpObject.ToList())
                 {
-                    // As in range below: with the flag off, or with no IProximity, this
-                    // component's own OutOfRangeAction runs once per hit.
                     if (m_OnRangeActivateHitObject && item != null)
                     {
                         item.OutOfRangeAction();
