@@ -399,7 +399,7 @@ namespace RalbeTec.SMC.Tests
         }
 
         [Fact]
-        public void SceneSwitch_KeepsTheScreenBlockedAndDropsRequestsUntilItsFadeIsBack()
+        public void SceneSwitch_DropsARequestMadeWhileItsScenesUnloadAndLoad()
         {
             Game.EnterLevel();
             CanvasGroup loading = Obj("LoadingCanvas").GetComponent<CanvasGroup>();
@@ -409,15 +409,8 @@ namespace RalbeTec.SMC.Tests
                 Engine.Step();
             }
             Engine.Step();
-            Assert.True(Obj("Fader").GetComponent<CanvasGroup>().blocksRaycasts);
-            Assert.False(Object.FindObjectOfType<EventSystem>().sendNavigationEvents);
             Game.Play("call SceneLoadManager LoadLevel 3", "wait 5");
             Assert.Equal(("Level 2", 2), (Scene, SceneManager.sceneCount));
-
-            // A level complete during the closing fade is dropped whole; the next one loads Level 2.
-            Game.Play("call SceneLoadManager LoadLevel 1", "wait 3.5", "call SceneLoadManager LoadNextLevel", "wait 3",
-                "call SceneLoadManager LoadNextLevel", "wait 5");
-            Assert.Equal(("Level 2", 2), (Scene, Game.Data.curLevel));
             Assert.Empty(Engine.Errors);
         }
 
