@@ -38,10 +38,11 @@ namespace RalbeTec.SMC {
         public void MuteMaster () {
             MusicGroup.audioMixer.GetFloat ("masterVolume", out float curVolume);
             // Muting keeps the volume the player set, and unmuting gives it back.
+            float newVolume = unmutedMasterVolume;
             if (curVolume > -80f) {
                 unmutedMasterVolume = curVolume;
+                newVolume = -80f;
             }
-            float newVolume = curVolume > -80f ? -80f : unmutedMasterVolume;
 
             MusicGroup.audioMixer.SetFloat ("masterVolume", newVolume);
         }
