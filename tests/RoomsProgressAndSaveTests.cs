@@ -404,7 +404,7 @@ namespace RalbeTec.SMC.Tests
             Game.EnterLevel();
             CanvasGroup loading = Obj("LoadingCanvas").GetComponent<CanvasGroup>();
             Game.Play("call SceneLoadManager LoadLevel 2");
-            while (!Mathf.Approximately(loading.alpha, 1f))
+            for (int i = 0; i < 500 && !Mathf.Approximately(loading.alpha, 1f); i++)
             {
                 Engine.Step();
             }
