@@ -51,12 +51,11 @@ namespace RalbeTec.SMC
 
         public void CheckProximity()
         {
-            // Rays are unbounded; m_SightDistance is not used, so only m_Mask and blocking objects
-            // limit range.
-            RaycastHit2D[] up = Physics2D.RaycastAll(gameObject.transform.position, Vector2.up, float.PositiveInfinity, m_Mask);
-            RaycastHit2D[] down = Physics2D.RaycastAll(gameObject.transform.position, Vector2.down, float.PositiveInfinity, m_Mask);
-            RaycastHit2D[] left = Physics2D.RaycastAll(gameObject.transform.position, Vector2.left, float.PositiveInfinity, m_Mask);
-            RaycastHit2D[] right = Physics2D.RaycastAll(gameObject.transform.position, Vector2.right, float.PositiveInfinity, m_Mask);
+            // Rays reach m_SightDistance; m_Mask and blocking objects also limit range.
+            RaycastHit2D[] up = Physics2D.RaycastAll(gameObject.transform.position, Vector2.up, m_SightDistance, m_Mask);
+            RaycastHit2D[] down = Physics2D.RaycastAll(gameObject.transform.position, Vector2.down, m_SightDistance, m_Mask);
+            RaycastHit2D[] left = Physics2D.RaycastAll(gameObject.transform.position, Vector2.left, m_SightDistance, m_Mask);
+            RaycastHit2D[] right = Physics2D.RaycastAll(gameObject.transform.position, Vector2.right, m_SightDistance, m_Mask);
 
             // Every previous hit is answered out of range, as hits are answered in range below: by
             // the object, or with the flag off or no IProximity by this component's own

@@ -62,6 +62,9 @@ namespace RalbeTec.SMC
 
         public void DoorOpen()
         {
+            // One opening at a time: entering again before it ends starts it over, so only one
+            // key is spent.
+            StopCoroutine("OpenDoor");
             StartCoroutine("OpenDoor");        
         }
 

@@ -54,9 +54,14 @@ namespace RalbeTec.SMC
         public void ShowMathAnswers()
         {
             // Only answer1 matches the shown formula; answer2 and answer3 divide by 3 so they
-            // differ from it for any nonzero value.
+            // differ from it for any nonzero value. Near zero answer2 would read the same as
+            // answer1 at one decimal, so it is then moved one lower.
             System.Decimal answer1 = value / 2 - 2;
             System.Decimal answer2 = value / 3 - 2;
+            if (answer2.ToString("F1") == answer1.ToString("F1"))
+            {
+                answer2 -= 1;
+            }
             System.Decimal answer3 = value / 3 - 4;
             // Index 0 and index 1 are two text copies of the same button and must receive
             // identical strings.
