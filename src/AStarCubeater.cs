@@ -60,7 +60,7 @@ namespace RalbeTec.SMC
             // Nothing moves or looks until the spawn animation is 95% through.
             if (anim.GetCurrentAnimatorStateInfo(0).IsTag("Spawn"))
             {
-                if ((anim.GetCurrentAnimatorStateInfo(0).normalizedTime) <= 0.95f)
+                if (anim.GetCurrentAnimatorStateInfo(0).normalizedTime <= 0.95f)
                 {
                     return;
                 }
@@ -144,7 +144,7 @@ namespace RalbeTec.SMC
 
         void Attack()
         {
-            Vector2 dirToTarget = Singleton<Player>.Instance.transform.position - transform.position; ;
+            Vector2 dirToTarget = Singleton<Player>.Instance.transform.position - transform.position;
             float distance = Vector2.Distance(transform.position, Singleton<Player>.Instance.transform.position);
             transform.up = Vector2.Lerp(transform.up, dirToTarget * -1, 10 * Time.deltaTime);
 

@@ -269,7 +269,7 @@ namespace RalbeTec.SMC
             Vector2 direction = ((Vector2)path.vectorPath[curPathPoint]- rb.position).normalized;
             // The step is speed times frame time; at speed 4 and 0.02 s per step it moves 0.08
             // units.
-            transform.position = Vector2.MoveTowards(transform.position, (Vector2)path.vectorPath[curPathPoint], speed * Time.deltaTime);
+            transform.position = Vector2.MoveTowards(transform.position, path.vectorPath[curPathPoint], speed * Time.deltaTime);
             float distanceForNextPoint = Vector2.Distance(rb.position, path.vectorPath[curPathPoint]);
             // Corners closer than 0.3 units count as reached; a step larger than that can pass a
             // corner without counting it, then come back.
@@ -401,7 +401,7 @@ namespace RalbeTec.SMC
 
 
             Vector2 direction = ((Vector2)path.vectorPath[curPathPoint] - rb.position).normalized;
-            transform.position = Vector2.MoveTowards(transform.position, (Vector2)path.vectorPath[curPathPoint], speed * Time.deltaTime);
+            transform.position = Vector2.MoveTowards(transform.position, path.vectorPath[curPathPoint], speed * Time.deltaTime);
             float distanceForNextPoint = Vector2.Distance(rb.position, path.vectorPath[curPathPoint]);
             if (distanceForNextPoint < nextWaypointDistance)
             {
@@ -454,7 +454,7 @@ namespace RalbeTec.SMC
 
 
              Vector2 direction = ((Vector2)path.vectorPath[curPathPoint] - rb.position).normalized;
-             transform.position = Vector2.MoveTowards(transform.position, (Vector2)path.vectorPath[curPathPoint], speed * Time.deltaTime);
+             transform.position = Vector2.MoveTowards(transform.position, path.vectorPath[curPathPoint], speed * Time.deltaTime);
              float distanceForNextPoint = Vector2.Distance(rb.position, path.vectorPath[curPathPoint]);
              if (distanceForNextPoint < nextWaypointDistance)
              {

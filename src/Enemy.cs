@@ -39,7 +39,7 @@ namespace RalbeTec.SMC
             {
                 // Counts up in seconds while the player is within sight distance and stops
                 // counting outside it.
-                coolDown += 1f * Time.deltaTime;
+                coolDown += Time.deltaTime;
                 if (coolDown > m_ShootRate)
                 {
                     Shoot();

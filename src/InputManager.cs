@@ -84,7 +84,7 @@ namespace RalbeTec.SMC
             {
                 // Selection is allowed with a gamepad connected or inside the cubic matrix room,
                 // where mouse users also get a selected button.
-                bool canSelect = isConnected || Singleton<GameManager>.Instance.inCubicMatrixRoom ? true : false;
+                bool canSelect = isConnected || Singleton<GameManager>.Instance.inCubicMatrixRoom;
                 if (canSelect)
                 {
                     EventSystem.current.firstSelectedGameObject = customButton;
@@ -95,7 +95,7 @@ namespace RalbeTec.SMC
 
         public IEnumerator ReselectButton()
         {
-            bool canSelect = isConnected || Singleton<GameManager>.Instance.inCubicMatrixRoom ? true : false;
+            bool canSelect = isConnected || Singleton<GameManager>.Instance.inCubicMatrixRoom;
             if (canSelect)
             {
                 // Clearing first and reselecting after end of frame makes the EventSystem treat

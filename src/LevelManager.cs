@@ -177,7 +177,7 @@ namespace RalbeTec.SMC
                     Singleton<UIManager>.Instance.ShowHUD();
                 }
                 //Changes player position to the set one
-                Singleton<Player>.Instance.transform.position = (Vector3)Singleton<GameManager>.Instance.GameData.LastPlayerPosition;
+                Singleton<Player>.Instance.transform.position = Singleton<GameManager>.Instance.GameData.LastPlayerPosition;
 
                 AdjustLevelWhenLeavingCubicMatrixRoom();
 

@@ -65,13 +65,13 @@ namespace RalbeTec.SMC
             System.Decimal answer3 = value / 3 - 4;
             // Index 0 and index 1 are two text copies of the same button and must receive
             // identical strings.
-            m_Answer1Text[0].text = answer1.ToString("F1") ?? "";
-            m_Answer2Text[0].text = answer2.ToString("F1") ?? "";
-            m_Answer3Text[0].text = answer3.ToString("F1") ?? "";
+            m_Answer1Text[0].text = answer1.ToString("F1");
+            m_Answer2Text[0].text = answer2.ToString("F1");
+            m_Answer3Text[0].text = answer3.ToString("F1");
 
-            m_Answer1Text[1].text = answer1.ToString("F1") ?? "";
-            m_Answer2Text[1].text = answer2.ToString("F1") ?? "";
-            m_Answer3Text[1].text = answer3.ToString("F1") ?? "";
+            m_Answer1Text[1].text = answer1.ToString("F1");
+            m_Answer2Text[1].text = answer2.ToString("F1");
+            m_Answer3Text[1].text = answer3.ToString("F1");
 
             // The timer starts a second after the answers are filled, giving the question text
             // time to begin animating.

@@ -60,7 +60,7 @@ namespace RalbeTec.SMC {
         }
 
         void OnTriggerEnter2D (Collider2D coll) {
-            if (coll.tag == "Player" && m_Activated == false && !m_Activated) {
+            if (coll.tag == "Player" && !m_Activated) {
                 m_Activated = true;
                 m_RatAnimator.SetBool ("active", true);
             }

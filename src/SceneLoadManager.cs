@@ -189,7 +189,7 @@ namespace RalbeTec.SMC
                 Singleton<GameManager>.Instance.GameData.StoreDataManager.SaveGame();
             }
             //Resetting the intro story screen
-            Singleton<GameManager>.Instance.GameData.ShowStoryIntro = Singleton<GameManager>.Instance.GameData.GetLastCheckpoint() > 1 ? false : true;
+            Singleton<GameManager>.Instance.GameData.ShowStoryIntro = Singleton<GameManager>.Instance.GameData.GetLastCheckpoint() <= 1;
 
             FadeAndLoadScene("MainMenu");
         }
