@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using RalbeTec.SMC;
 
 namespace RalbeTec.SMC
 {

@@ -3,7 +3,6 @@ using Steamworks;
 using HeathenEngineering.SteamTools;   // <-- This namespace brings in the SteamTools framework
 using UnityEngine;
 using UnityEngine.UI;
-using RalbeTec.SMC;
 
 namespace RalbeTec.SMC
 {

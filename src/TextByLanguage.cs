@@ -1,5 +1,4 @@
 using UnityEngine;
-using RalbeTec.SMC;
 
 namespace RalbeTec.SMC
 {
