@@ -240,7 +240,6 @@ namespace RalbeTec.SMC
         void GoBackToLair()
         {
             float distance = Vector2.Distance(m_Pentagon.transform.position, lair.position);
-            float multiplier = speed * Time.deltaTime;
             // Arriving within 1 unit of the lair restores the default behaviour and rearms the
             // triggers, even without a path.
             if (distance < 1f)

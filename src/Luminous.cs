@@ -76,8 +76,7 @@ namespace RalbeTec.SMC
 	            // with distance: 4 units away gives 4 units per second.
 	            if(curDistanceFromPlayer > m_DistanceFromPlayer)
 	            {
-	                float speed = this.speed * curDistanceFromPlayer * Time.deltaTime;
-	                gameObject.transform.position = Vector2.MoveTowards(gameObject.transform.position, Singleton<Player>.Instance.transform.position, speed);
+	                gameObject.transform.position = Vector2.MoveTowards(gameObject.transform.position, Singleton<Player>.Instance.transform.position, speed * curDistanceFromPlayer * Time.deltaTime);
 	            }
 	        }
 	

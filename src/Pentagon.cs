@@ -279,8 +279,7 @@ namespace RalbeTec.SMC
                         }
                     }
                 }
-                float multiplier = speed * Time.deltaTime;
-                m_Pentagon.transform.position = Vector2.MoveTowards(m_Pentagon.transform.position, curWaypoint.transform.position, multiplier);
+                m_Pentagon.transform.position = Vector2.MoveTowards(m_Pentagon.transform.position, curWaypoint.transform.position, speed * Time.deltaTime);
             }
         }
 
@@ -320,9 +319,8 @@ namespace RalbeTec.SMC
                         }
                     }
                 }
-                float multiplier = speed * Time.deltaTime;
                 // Unlike Asleep this heads straight for the target, not for curWaypoint.
-                m_Pentagon.transform.position = Vector2.MoveTowards(m_Pentagon.transform.position, m_Target.transform.position, multiplier);
+                m_Pentagon.transform.position = Vector2.MoveTowards(m_Pentagon.transform.position, m_Target.transform.position, speed * Time.deltaTime);
             }
         }
 
@@ -332,7 +330,6 @@ namespace RalbeTec.SMC
         void GoBackToLair()
         {
             float distance = Vector2.Distance(m_Pentagon.transform.position, m_Target.transform.position);
-            float multiplier = speed * Time.deltaTime;
             curWaypointID =waypoints.IndexOf(curWaypoint);
             // Done only at index 0 and within reach of the target; then it rearms triggers and
             // restores the default behaviour.
@@ -359,7 +356,7 @@ namespace RalbeTec.SMC
                 }
 
             }
-            m_Pentagon.transform.position = Vector2.MoveTowards(m_Pentagon.transform.position, m_Target.transform.position, multiplier);
+            m_Pentagon.transform.position = Vector2.MoveTowards(m_Pentagon.transform.position, m_Target.transform.position, speed * Time.deltaTime);
         }
 
         /// <summary>
@@ -399,8 +396,7 @@ namespace RalbeTec.SMC
                     }
                 }
             }
-            float multiplier = speed * Time.deltaTime;
-            m_Pentagon.transform.position = Vector2.MoveTowards(m_Pentagon.transform.position, curWaypoint.transform.position, multiplier);
+            m_Pentagon.transform.position = Vector2.MoveTowards(m_Pentagon.transform.position, curWaypoint.transform.position, speed * Time.deltaTime);
         }
 
 
@@ -462,8 +458,7 @@ namespace RalbeTec.SMC
                     }
                 }
             }
-            float multiplier = speed * Time.deltaTime;
-            m_Pentagon.transform.position = Vector2.MoveTowards(m_Pentagon.transform.position, m_Target.transform.position, multiplier);
+            m_Pentagon.transform.position = Vector2.MoveTowards(m_Pentagon.transform.position, m_Target.transform.position, speed * Time.deltaTime);
         }
 
         /// <summary>
