@@ -289,12 +289,12 @@ namespace RalbeTec.SMC
             }
 
 
-            int netLang = 0;
+            int gameLanguage = 0;
             // The stored int is cast without a range check. A value outside Languages is kept as
             // it is, and text lookup then falls back to English.
-            if (m_SaveGlobalData.Load("GameLanguage", ref netLang))
+            if (m_SaveGlobalData.Load("GameLanguage", ref gameLanguage))
             {
-                GameLanguage = (Languages)netLang;
+                GameLanguage = (Languages)gameLanguage;
             }
         }
         //Set the level compleated for the steam funcionality and archivements / must be called whe the level is cleared

@@ -109,7 +109,7 @@ namespace RalbeTec.SMC
         {
             timeToStopAttack = DefaultTimeToStopAttack;
 
-            float minorDistance = Mathf.Infinity;
+            float shortestDistance = Mathf.Infinity;
 
             // Fills the list with active children of the path object in hierarchy order and starts
             // at the one nearest the creature; each child needs a Waypoints component.
@@ -117,13 +117,13 @@ namespace RalbeTec.SMC
             {
                 if (obj.gameObject.activeInHierarchy)
                 {
-                    Waypoints fatherWaypoint = obj.GetComponent<Waypoints>();
-                    float distance = Vector2.Distance(m_Pentagon.transform.position, fatherWaypoint.transform.position);
-                    waypoints.Add(fatherWaypoint);
-                    if (distance < minorDistance)
+                    Waypoints waypoint = obj.GetComponent<Waypoints>();
+                    float distance = Vector2.Distance(m_Pentagon.transform.position, waypoint.transform.position);
+                    waypoints.Add(waypoint);
+                    if (distance < shortestDistance)
                     {
-                        curWaypoint = fatherWaypoint;
-                        minorDistance = distance;
+                        curWaypoint = waypoint;
+                        shortestDistance = distance;
 
                     }
                 }
@@ -263,7 +263,7 @@ namespace RalbeTec.SMC
                     }
 
 
-                    float minorDistance = Mathf.Infinity;
+                    float shortestDistance = Mathf.Infinity;
                     // Empty entries in the link list are skipped; with no links curWaypoint stays
                     // put.
                     foreach (Waypoints point in curWaypoint.way.ToArray())
@@ -271,10 +271,10 @@ namespace RalbeTec.SMC
                         if (point != null)
                         {
                             float distanceToTarget = Vector2.Distance(point.transform.position, m_Target.transform.position);
-                            if (distanceToTarget < minorDistance)
+                            if (distanceToTarget < shortestDistance)
                             {
                                 curWaypoint = point;
-                                minorDistance = distanceToTarget;
+                                shortestDistance = distanceToTarget;
                             }
                         }
                     }
@@ -305,16 +305,16 @@ namespace RalbeTec.SMC
 
 
 
-                    float minorDistance = Mathf.Infinity;
+                    float shortestDistance = Mathf.Infinity;
                     foreach (Waypoints point in curWaypoint.way.ToArray())
                     {
                         if (point != null)
                         {
                             float distanceToTarget = Vector2.Distance(point.transform.position, m_Target.transform.position);
-                            if (distanceToTarget < minorDistance)
+                            if (distanceToTarget < shortestDistance)
                             {
                                 curWaypoint = point;
-                                minorDistance = distanceToTarget;
+                                shortestDistance = distanceToTarget;
                             }
                         }
                     }
@@ -382,16 +382,16 @@ namespace RalbeTec.SMC
                 }
                 m_Target.transform.position = waypoints[waypoints.IndexOf(curWaypoint) + directionValue].transform.position;
 
-                float minorDistance = Mathf.Infinity;
+                float shortestDistance = Mathf.Infinity;
                 foreach (Waypoints point in curWaypoint.way.ToArray())
                 {
                     if (point != null)
                     {
                         float distanceToTarget = Vector2.Distance(point.transform.position, m_Target.transform.position);
-                        if (distanceToTarget < minorDistance)
+                        if (distanceToTarget < shortestDistance)
                         {
                             curWaypoint = point;
-                            minorDistance = distanceToTarget;
+                            shortestDistance = distanceToTarget;
                         }
                     }
                 }
@@ -428,7 +428,7 @@ namespace RalbeTec.SMC
 
 
                 curWaypointID = waypoints.IndexOf(curWaypoint);
-                float minorDistance = Mathf.Infinity;
+                float shortestDistance = Mathf.Infinity;
                 // Picks the linked neighbour nearest the player, so the chase stays on the
                 // waypoint graph.
                 foreach (Waypoints point in curWaypoint.way.ToArray())
@@ -436,10 +436,10 @@ namespace RalbeTec.SMC
                     if (point != null)
                     {
                         float distanceToTarget = Vector2.Distance(point.transform.position, Singleton<Player>.Instance.transform.position);
-                        if (distanceToTarget < minorDistance)
+                        if (distanceToTarget < shortestDistance)
                         {
                             curWaypoint = point;
-                            minorDistance = distanceToTarget;
+                            shortestDistance = distanceToTarget;
                             m_Target.position = curWaypoint.transform.position;
                         }
 

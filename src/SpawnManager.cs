@@ -24,7 +24,7 @@ namespace RalbeTec.SMC
         private List<Transform> m_SpawnPointsList;
 
         private Transform nextLocation;
-        private int rand;
+        private int curSpawnPointID;
 
         public SpawnableObj ObjectInstantiated;
 
@@ -45,10 +45,10 @@ namespace RalbeTec.SMC
         void Start()
         {
             //getting the first location to spawn
-            rand = Random.Range(0, m_SpawnPointsList.Count);
+            curSpawnPointID = Random.Range(0, m_SpawnPointsList.Count);
             if (ObjectInstantiated == null)
             {
-                ObjectInstantiated = Instantiate(m_Prefab, m_SpawnPointsList[rand].position, Quaternion.identity, m_SpawnPointsList[rand]).GetComponent<SpawnableObj>();
+                ObjectInstantiated = Instantiate(m_Prefab, m_SpawnPointsList[curSpawnPointID].position, Quaternion.identity, m_SpawnPointsList[curSpawnPointID]).GetComponent<SpawnableObj>();
                 ObjectInstantiated.Spawner = this;
             }
 
@@ -59,13 +59,13 @@ namespace RalbeTec.SMC
             //Setting the next spiral location,we only use spiral patter when we spawn first time
             int n = 0;
             //To full fill our pattern of planets spawning depends on the level game
-            if (rand + 1 > m_SpawnPointsList.Count - 1 || rand % 2 != 0)
-                n = rand - 1;
+            if (curSpawnPointID + 1 > m_SpawnPointsList.Count - 1 || curSpawnPointID % 2 != 0)
+                n = curSpawnPointID - 1;
             else
-                n = rand + 1;
+                n = curSpawnPointID + 1;
 
             nextLocation = m_SpawnPointsList[n];
-            rand = n;
+            curSpawnPointID = n;
             return nextLocation;
         }
 
@@ -73,12 +73,12 @@ namespace RalbeTec.SMC
         {
             int n = Random.Range(0, m_SpawnPointsList.Count);
             // Re-rolls until a different point comes up, unless only one point exists.
-            while (rand == n && m_SpawnPointsList.Count > 1)
+            while (curSpawnPointID == n && m_SpawnPointsList.Count > 1)
             {
                 n = Random.Range(0, m_SpawnPointsList.Count);
             }
             nextLocation = m_SpawnPointsList[n];
-            rand = n;
+            curSpawnPointID = n;
             return nextLocation;
         }
 
