@@ -83,19 +83,19 @@ namespace RalbeTec.SMC
             {
                 case GameMode.Adventure:
 
-                    AdventureData.UploadScore(score, ELeaderboardUploadScoreMethod.k_ELeaderboardUploadScoreMethodKeepBest);
+                    AdventureData.UploadScore(score, s_leaderboardMethod);
                     Debug.Log($"Set leaderboard: {AdventureData.leaderboardName} score to: {score} " +
                         $"with instruction to keep the best value (comparing current vs new)");
                     break;
                 case GameMode.Hardcore:
 
-                    HardCoreData.UploadScore(score, ELeaderboardUploadScoreMethod.k_ELeaderboardUploadScoreMethodKeepBest);
+                    HardCoreData.UploadScore(score, s_leaderboardMethod);
                     Debug.Log($"Set leaderboard: {HardCoreData.leaderboardName} score to: {score} " +
                         $"with instruction to keep the best value (comparing current vs new)");
                     break;
                 case GameMode.TimeForLife:
 
-                    TimeForLifeData.UploadScore(score, ELeaderboardUploadScoreMethod.k_ELeaderboardUploadScoreMethodKeepBest);
+                    TimeForLifeData.UploadScore(score, s_leaderboardMethod);
                     Debug.Log($"Set leaderboard: {TimeForLifeData.leaderboardName} score to: {score} " +
                         $"with instruction to keep the best value (comparing current vs new)");
                     break;
