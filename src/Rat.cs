@@ -55,7 +55,7 @@ namespace RalbeTec.SMC {
 
             float step = m_Speed * Time.deltaTime;
 
-            m_Rat.gameObject.transform.up = curWaypoint.position - m_Rat.transform.position;
+            m_Rat.transform.up = curWaypoint.position - m_Rat.transform.position;
             m_Rat.transform.position = Vector2.MoveTowards (m_Rat.transform.position, curWaypoint.position, step);
         }
 

@@ -46,8 +46,8 @@ namespace RalbeTec.SMC
                 // four-slot one; the grandparent object is the whole layout.
                 if (Singleton<GameManager>.Instance.GameData.Stage_MapPieces > 4)
                 {
-                    m_Map4Pieces[0].transform.parent.gameObject.transform.parent.gameObject.SetActive(false);
-                    m_Map6Pieces[0].transform.parent.gameObject.transform.parent.gameObject.SetActive(true);
+                    m_Map4Pieces[0].transform.parent.parent.gameObject.SetActive(false);
+                    m_Map6Pieces[0].transform.parent.parent.gameObject.SetActive(true);
                     foreach (int mapPiece in Singleton<GameManager>.Instance.GameData.MapPieces)
                     {
                         // Piece numbers are 1-based; zero or negative entries are skipped, and a
@@ -62,8 +62,8 @@ namespace RalbeTec.SMC
                 }
                 else
                 {
-                    m_Map6Pieces[0].transform.parent.gameObject.transform.parent.gameObject.SetActive(false);
-                    m_Map4Pieces[0].transform.parent.gameObject.transform.parent.gameObject.SetActive(true);
+                    m_Map6Pieces[0].transform.parent.parent.gameObject.SetActive(false);
+                    m_Map4Pieces[0].transform.parent.parent.gameObject.SetActive(true);
                     foreach (int mapPiece in Singleton<GameManager>.Instance.GameData.MapPieces)
                     {
                         if (mapPiece > 0)

@@ -13,7 +13,7 @@ namespace RalbeTec.SMC
     public class SquareFigureQueston : MonoBehaviour
     {
         [SerializeField]
-        private List<UnityEngine.UI.Image> m_SquareFigureTips;
+        private List<Image> m_SquareFigureTips;
         [SerializeField]
         private List<int> correctOrder = new List<int> { 3, 1, 2 };
 
@@ -26,7 +26,7 @@ namespace RalbeTec.SMC
         [SerializeField]
         private GameObject m_RiddleTipContainer;
         [SerializeField]
-        private List<UnityEngine.UI.Image> m_Riddletip_pieces;
+        private List<Image> m_Riddletip_pieces;
         [SerializeField]
         private GameObject m_FakeMatrixCubicUI;
         [SerializeField]
@@ -62,7 +62,7 @@ namespace RalbeTec.SMC
             m_CubicMatrix.CubicMatrixBaloon.SetActive(true);
             StartCoroutine(Singleton<GameManager>.Instance.GameData.Text_CubicMatrixStandartQuestions.AnimCustomText(Singleton<GameManager>.Instance.GameData.Puzzles[Singleton<GameManager>.Instance.GameData.GetCurLevel() - 1].GetTextOutput(0),
                                                                                                                      m_CubicMatrix.CubicMatrixText, 
-                                                                                                                     m_SymbolsAnswerButtons[0].transform.parent.transform.parent.gameObject));
+                                                                                                                     m_SymbolsAnswerButtons[0].transform.parent.parent.gameObject));
 
             ShowSymbolsAnswers();
         }

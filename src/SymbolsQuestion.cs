@@ -53,7 +53,7 @@ namespace RalbeTec.SMC
             m_CubicMatrix.CubicMatrixBaloon.SetActive(true);
             StartCoroutine(Singleton<GameManager>.Instance.GameData.Text_CubicMatrixStandartQuestions.AnimCustomText(Singleton<GameManager>.Instance.GameData.Puzzles[Singleton<GameManager>.Instance.GameData.GetCurLevel() - 1].GetTextOutput(0),
                                                                                                                      m_CubicMatrix.CubicMatrixText, 
-                                                                                                                     m_SymbolsAnswerButtons[0].transform.parent.transform.parent.gameObject));
+                                                                                                                     m_SymbolsAnswerButtons[0].transform.parent.parent.gameObject));
 
             ShowSymbolsAnswers();
         }

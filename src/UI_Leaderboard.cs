@@ -76,7 +76,7 @@ namespace RalbeTec.SMC
                             m_ContentTemp[(int)mode].transform.localRotation = Quaternion.identity;
                             m_ContentTemp[(int)mode].transform.localScale = Vector3.one;
                         }
-                        foreach (Steamworks.LeaderboardEntry_t entry in Leaderboard.AdventureLeaderboardEntries)
+                        foreach (LeaderboardEntry_t entry in Leaderboard.AdventureLeaderboardEntries)
                         {
                             // A rank of zero or less shows "NO RECORDS YET!" in place of a row.
                             if (entry.m_nGlobalRank > 0)
@@ -129,7 +129,7 @@ namespace RalbeTec.SMC
                             m_ContentTemp[(int)mode].transform.localRotation = Quaternion.identity;
                             m_ContentTemp[(int)mode].transform.localScale = Vector3.one;
                         }
-                        foreach (Steamworks.LeaderboardEntry_t entry in Leaderboard.HardCoreLeaderboardEntries)
+                        foreach (LeaderboardEntry_t entry in Leaderboard.HardCoreLeaderboardEntries)
                         {
                             if (entry.m_nGlobalRank > 0)
                             {
@@ -183,7 +183,7 @@ namespace RalbeTec.SMC
                             m_ContentTemp[(int)mode].transform.localRotation = Quaternion.identity;
                             m_ContentTemp[(int)mode].transform.localScale = Vector3.one;
                         }
-                        foreach (Steamworks.LeaderboardEntry_t entry in Leaderboard.TimeForLifeLeaderboardEntries)
+                        foreach (LeaderboardEntry_t entry in Leaderboard.TimeForLifeLeaderboardEntries)
                         {
                             if (entry.m_nGlobalRank > 0)
                             {
